@@ -110,7 +110,7 @@ namespace ComanderoMovil
             try
             {
                 SyncfusionLicenseProvider.RegisterLicense("psss");
-                SyncfusionLicenseProvider.ValidateLicense(Platform.Xamarin, out suggestion);
+                SyncfusionLicenseProvider.ValidateLicense(Syncfusion.Licensing.Platform.Xamarin, out suggestion);
                 // Set inside the try, so if licence registration throws, this factor keeps its
                 // default of 0.
                 FactorShadeButtonSelected = 0.5;

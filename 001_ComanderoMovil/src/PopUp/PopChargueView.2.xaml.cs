@@ -1,11 +1,9 @@
-using ComanderoMovil.Servicio;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace ComanderoMovil.PopUp
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PopChargueView : Rg.Plugins.Popup.Pages.PopupPage
     {
         public PopChargueView()

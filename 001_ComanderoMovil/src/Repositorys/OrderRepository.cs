@@ -1,5 +1,4 @@
 using ComanderoMovil.Models;
-using ComanderoMovil.SQLite;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

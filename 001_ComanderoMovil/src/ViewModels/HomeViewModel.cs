@@ -1678,7 +1678,7 @@ namespace ComanderoMovil.ViewModels
                 }
                 else if (ChkSortTimeDown)
                 {
-                    return order.OrderByDescending(x => x.OpenedDate.Hour).ThenBy(x => x.OpenedDate.Minute).ToList();
+                    return order.OrderByDescending(x => x.OpenedDate.Hour).ThenByDescending(x => x.OpenedDate.Minute).ToList();
                 }
                 else if (ChkSortOrderTypeUo)
                 {

@@ -790,6 +790,7 @@ namespace ComanderoMovil.ViewModels
                         // User and operation date are set before navigating, so the home view can
                         // read them when it is built.
                         App.User = JsonConvert.DeserializeObject<UserModel>(response.Result.ToString());
+                        Application.Current.Properties["userid"] = App.User.Id;
                         App.OperationDate = response.OperationDate;
                         // Navigation is started but not awaited, so the IsBusy reset below can run
                         // before the home page appears.

@@ -22,6 +22,7 @@ namespace ComanderoMovil.Views
         public CmmMenuView(OrderModel order)
         {
             InitializeComponent();
+            SearchBody.ItemTemplate = LoadDataTemplate();
             viewModel = new CmmMenuViewModel(Navigation, order, GridCMmmMenu, GridDishModifier, GridModificadorGeneral, this);
             BindingContext = viewModel;
             var texts = App.Texts;

@@ -3,13 +3,10 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using ComanderoMovil.Classes;
 using ComanderoMovil.ViewModels;
 using ComanderoMovil.Controls;
-using Rg.Plugins.Popup.Extensions;
 using Xamarin.Essentials;
 using Rg.Plugins.Popup.Pages;
-using Rg.Plugins.Popup.Animations;
 using Syncfusion.XForms.Buttons;
 using Syncfusion.XForms.ProgressBar;
 using Plugin.Connectivity;
@@ -18,7 +15,6 @@ namespace ComanderoMovil.Views
 {
     // Learn more about making custom code visible in the Xamarin.Forms previewer
     // by visiting https://aka.ms/xamarinforms-previewer
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Config : ContentPage
     {
         public Config()

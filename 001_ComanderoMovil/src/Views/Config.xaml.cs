@@ -61,6 +61,7 @@ namespace ComanderoMovil.Views
             // The sync details are filled before they are bound as the item source, so the step
             // views are built from the full collection.
             SyncViewModel.PopulateSyncDetails();
+            BindableLayout.SetItemTemplate(stepProgress, CreateStepTemplate());
             BindableLayout.SetItemsSource(stepProgress, SyncViewModel.SyncInfoCollection);
         }
         /// <summary>

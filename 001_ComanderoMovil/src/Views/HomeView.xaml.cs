@@ -2,7 +2,7 @@ using Plugin.InputKit.Shared.Controls;
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
-using ComanderoMovil.Configuration.Database;
+using CheckBox = Plugin.InputKit.Shared.Controls.CheckBox;
 using ComanderoMovil.Controls;
 
 namespace ComanderoMovil.Views

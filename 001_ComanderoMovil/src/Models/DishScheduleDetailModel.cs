@@ -1,0 +1,11 @@
+using SQLite;
+
+namespace ComanderoMovil.Models
+{
+    public class DishScheduleDetailModel
+    {
+        [PrimaryKey]
+        public int Id { get; set; }
+        public int DishId { get; set; }
+    }
+}
