@@ -675,6 +675,7 @@ namespace ComanderoMovil.PopUp
                         Time = item.Time,
                         Comments = item.Comments,
                         IsOnlyOneSize = item.IsOnlyOneSize,
+                        Total = item.Total,
                     };
                     // The search covers only the first character, so index is 0 or -1 and always
                     // becomes the full length; the whole description is sent.

@@ -171,6 +171,7 @@ namespace ComanderoMovil.ViewModels
             groups = catalogs.GetAllGroups().ToList();
             Task.Run(async () => dishes = await App.DataManager.GetAllDishesAsync()).Wait();
             Task.Run(async () => VisibleTime = (await App.DataManager.GetAllKeyConfigbyKeyAsync("Time"))?.Value == "True").Wait();
+            DrawMenu();
         }
 
         /// <summary>
