@@ -170,7 +170,7 @@ class Db
         var p = body?.Split('|');
         if (p?.Length != 4 || !int.TryParse(p[1], out var n) || !int.TryParse(p[2], out var setting)) return No("Solicitud inválida");
         if (UserById(p[0]) is not { } u) return No("Usuario desconocido");
-        if (Orders.FirstOrDefault(o => o.OrderNumber == n && !o.Closed) is not { } o) return No($"La orden {n} no existe");
+        if (Orders.FirstOrDefault(o => o.OrderNumber == n) is not { } o) return No($"La orden {n} no existe");
         if (Terminals.FirstOrDefault(t => t.Id.ToString() == p[3].Trim()) is not { } t) return No($"La terminal {p[3]} no existe");
         return Ok(!o.Printed ? "" : !Io.On(t.Get(setting)) ? "MsgErrorConfigPreticket1" : u.CanEditAfterPreticket ? "" : "MsgErrorConfigPreticket2");
     }

@@ -118,6 +118,8 @@ namespace ComanderoMovil.Tests
 
         public T Find<T>(string name) where T : Element => (T)P.Find(name);
 
+        public static System.Collections.Generic.IEnumerable<Element> Walk(Element root) => HeadlessPlatform.Walk(root, false);
+
         public T Get<T>(Func<T> read) => P.Run(read);
 
         public string[] Texts() => P.Texts().ToArray();
