@@ -204,9 +204,10 @@ class Db
         return Ok(t);
     }
 
-    // A line's total: the Total the app sent when > 0 (a captured price), else the catalog price of its size
-    // (PriceN is the Nth size of the dish's group; an order-type price replaces a one-size dish's price)
-    // x Quantity (kilos for AskWeight dishes); plus each modifier's catalog price x its quantity (at least 1).
+    // A line's total: the Total the app sent when > 0 (it holds a captured price and the modifiers), else the
+    // catalog price of its size (PriceN is the Nth size of the dish's group; an order-type price replaces a
+    // one-size dish's price) plus each modifier's catalog price x its quantity (at least 1), x Quantity (kilos
+    // for AskWeight dishes).
     // Each level's Minimum..Maximum is enforced. Prices include 16% IVA: Subtotal = Total / 1.16.
     string PriceLine(Order o, Line l)
     {
@@ -235,7 +236,7 @@ class Db
         if (string.IsNullOrEmpty(l.Size)) l.Size = l.SizeName;
         l.IsOnlyOneSize = sizes.Count <= 1;
         if (string.IsNullOrWhiteSpace(l.Description)) l.Description = d.Name;
-        l.Total = Math.Round((l.Total > 0 ? l.Total : unit * l.Quantity) + mods, 2);
+        l.Total = Math.Round(l.Total > 0 ? l.Total : (unit + mods) * l.Quantity, 2);
         return null;
     }
 
