@@ -57,6 +57,14 @@ namespace ComanderoMovil.Tests
             Idle();
         }
 
+        /// <summary>Starts the app again on the same database, as a device restarts it.</summary>
+        public void Restart()
+        {
+            P.ClearRecords();
+            P.StartApp(() => new App());
+            Idle();
+        }
+
         static string DbPath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "menu.db3");
 
         /// <summary>

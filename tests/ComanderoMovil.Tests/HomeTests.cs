@@ -152,5 +152,84 @@ namespace ComanderoMovil.Tests
                 s.Page<LogInView>();
             }
         }
+    
+        [Fact]
+        public void FilterAndSortOrderTheTilesWhenTheirPanelCloses()
+        {
+            using (var s = new AppSession())
+            {
+                s.Login();
+                var cases = new[] { ("ChkSortTimeDown", new[] { 2, 1, 3 }), ("ChkSortOrderTypeDown", new[] { 2, 3, 1 }), ("ChkSortTimeUp", new[] { 3, 1, 2 }) };
+                foreach (var (box, tiles) in cases)
+                {
+                    s.Tap("BtnSort");
+                    s.Tap(box);
+                    s.Tap("BtnSortAcept");
+                    Assert.Equal(tiles, Tiles(s));
+                }
+                s.Tap("BtnFilter");
+                s.Tap("ChkFilterToGo");
+                Assert.Equal(new[] { 3, 1, 2 }, Tiles(s));
+                s.Tap("BtnFilterAcept");
+                Assert.Equal(new[] { 3, 1 }, Tiles(s));
+                s.Tap("BtnFilter");
+                s.Tap("ChkFilterAll");
+                s.Tap("BtnFilterAcept");
+                Assert.True(s.Shows("SIN ÓRDENES"));
+            }
+        }
+
+        [Fact]
+        public void TilesFillRowsOfTheConfiguredWidth()
+        {
+            using (var s = new AppSession())
+            {
+                AppSession.Save("BtnAnchoOrden", "2");
+                s.Login();
+                var grid = s.Get(() => (s.Find<Grid>("GridOrder").RowDefinitions.Select(r => r.Height.Value).ToArray(), s.Find<Grid>("GridOrder").ColumnDefinitions.Count,
+                    s.Find<Grid>("GridOrder").Children.Select(c => (Grid.GetRow(c), Grid.GetColumn(c))).ToArray()));
+                Assert.Equal(new[] { 140d, 140d }, grid.Item1);
+                Assert.Equal(2, grid.Item2);
+                Assert.Equal(new[] { (0, 0), (0, 1), (1, 0) }, grid.Item3);
+            }
+        }
+
+        [Fact]
+        public void ReceiptByMailNeedsValidAddresses()
+        {
+            using (var s = new AppSession())
+            {
+                s.Login();
+                s.Tap("Orden: 2");
+                s.Tap("btnCloseOrder");
+                s.Tap("btnShareTicketByEmail");
+                s.Page<PopUpAskEmailsToShareTicket>();
+                s.Tap("btnAceptEmailsToShareTicket");
+                s.AssertAlert("Favor de capturar al menos un correo válido");
+                s.Set("EmailsToShareTicket", "ana@correo.mx, luis");
+                s.Tap("btnAceptEmailsToShareTicket");
+                s.AssertAlert("Favor de capturar correos válidos");
+                s.Set("EmailsToShareTicket", "ana@correo.mx, luis@correo.mx");
+                s.Tap("btnAceptEmailsToShareTicket");
+                Assert.True(AppSession.P.WaitFor(() => !Tiles(s).Contains(2), System.TimeSpan.FromSeconds(10)));
+            }
+        }
+
+        [Fact]
+        public void TipTakesOnlyAnAmountWithTwoDecimals()
+        {
+            using (var s = new AppSession())
+            {
+                s.Login();
+                s.Tap("Orden: 1");
+                s.Tap("btnPayOrder");
+                s.Page<PopUpAskCustomTip>();
+                s.Set("ExtraCustomTip", "12.345");
+                Assert.Null(s.Get(() => s.Find<Entry>("ExtraCustomTip").Text));
+                s.Tap("btnAceptExtraCustomTip");
+                s.AssertAlert("Favor de capturar un monto de propina mayor a cero");
+                s.Page<PopUpAskCustomTip>();
+            }
+        }
     }
 }

@@ -122,5 +122,90 @@ namespace ComanderoMovil.Tests
                 Assert.Equal(("Ana", "1"), (App.User.Name, Application.Current.Properties["userid"].ToString()));
             }
         }
+    
+        [Fact]
+        public void SettingsFallBackBelowTheirThresholds()
+        {
+            using (var s = new AppSession(false, null))
+            {
+                AppSession.Save("BtnAlto", "0");
+                AppSession.Save("BtnTamanoFuente", "10");
+                AppSession.Save("BtnTamanoFuenteOrden", "17");
+                AppSession.Save("LockComandero", "true");
+                AppSession.Save("Time", "True");
+                s.Tap("Config");
+                var vm = s.Get(() => (ConfigViewModel)s.Page<Config>().BindingContext);
+                Assert.Equal((80, 3, 10, 17), (vm.BtnAlto, vm.BtnAncho, vm.BtnTamanoFuente, vm.BtnTamanoFuenteOrden));
+                Assert.Equal((false, true, "192.168.", "PDV"), (vm.LockComandero, vm.Time, vm.Url, vm.DeviceName));
+            }
+        }
+
+        [Fact]
+        public void SaveRefusesEachSizeOutOfItsRange()
+        {
+            using (var s = new AppSession(false, null))
+            {
+                s.Tap("Config");
+                var cases = new[]
+                {
+                    ("TxtBtnAlto", "161", "80", "El Alto de Botón de Platillos"),
+                    ("TxtBtnAncho", "0", "3", "El Ancho de Botón de Platillos"),
+                    ("TxtBtnTamanoFuente", "9", "10", "El Tamaño de Letra para el Botón de Platillos debe ser mínimo 10"),
+                    ("TxtBtnAltoOrden", "49", "240", "El Alto de Botón de Órdenes"),
+                    ("TxtBtnAnchoOrden", "8", "7", "El Ancho de Botón de Órdenes"),
+                    ("TxtBtnTamanoFuenteOrden", "15", "16", "El Tamaño de Letra para el Botón de Órdenes debe ser mínimo 16")
+                };
+                foreach (var (field, bad, good, message) in cases)
+                {
+                    s.Set(field, bad);
+                    s.Tap("BtnSave");
+                    s.AssertAlert(message);
+                    s.Set(field, good);
+                }
+                Assert.Null(AppSession.Setting("BtnAlto"));
+                s.Tap("BtnSave");
+                s.AssertAlert("Se guardaron los datos correctamente.");
+                Assert.Equal(("240", "7"), (AppSession.Setting("BtnAltoOrden"), AppSession.Setting("BtnAnchoOrden")));
+            }
+        }
+
+        [Fact]
+        public void TerminalSettingsAreTrueOnlyForTrueOrOne()
+        {
+            using (var s = new AppSession())
+            {
+                s.Call("user/UpdateConfigSystemByTerminalId", new[]
+                {
+                    new { Id_Terminal = 1, Id_Configuracion = 77, Valor = "1" },
+                    new { Id_Terminal = 1, Id_Configuracion = 1444, Valor = "TRUE" },
+                    new { Id_Terminal = 1, Id_Configuracion = 1162, Valor = "yes" },
+                    new { Id_Terminal = 1, Id_Configuracion = 1603, Valor = "0" }
+                });
+                s.Restart();
+                Assert.Equal(("True", "True", "False", "False"), (AppSession.Setting("LockComandero"), AppSession.Setting("AllowCustomerNameTableOrder"),
+                    AppSession.Setting("PrintCommandWhenClosingOnOrdersToGo"), AppSession.Setting("IsTipEnabled")));
+                Assert.True(App.BloquearEnCadaOperacion);
+            }
+        }
+
+        [Fact]
+        public void MenuRefreshIsAskedWhenTheCatalogStampsDiffer()
+        {
+            using (var s = new AppSession())
+            {
+                Assert.False(s.Alerted("cambios en el menú"));
+                var sizes = App.DataManager.GetAllCatalogAsync().Result.Single(c => c.Catalog == "Tamanos");
+                sizes.Rows += 5;
+                App.DataManager.SaveCatalogAsync(sizes).Wait();
+                s.Restart();
+                Assert.False(s.Alerted("cambios en el menú"));
+
+                var groups = App.DataManager.GetAllCatalogAsync().Result.Single(c => c.Catalog == "Grupo");
+                groups.Rows += 1;
+                App.DataManager.SaveCatalogAsync(groups).Wait();
+                s.Restart();
+                s.AssertAlert("cambios en el menú");
+            }
+        }
     }
 }
