@@ -492,7 +492,10 @@ namespace ComanderoMovil.Host
             if (root == null || (visibleOnly && root is VisualElement v && !v.IsVisible))
                 yield break;
             yield return root;
-            foreach (var child in ((IElementController)root).LogicalChildren.ToList())
+            var children = ((IElementController)root).LogicalChildren.ToList();
+            if (root is ListView list)    // the renderer realizes the list's cells
+                children = children.Union(list.TemplatedItems.Cast<Element>()).ToList();
+            foreach (var child in children)
                 foreach (var e in Walk(child, visibleOnly))
                     yield return e;
         }

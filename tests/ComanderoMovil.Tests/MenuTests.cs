@@ -191,14 +191,7 @@ namespace ComanderoMovil.Tests
                 s.Set("SearchEntry", "TACO");
                 var menu = Menu(s);
                 Assert.Equal("Taco al pastor", menu.SearchResults.Single().Name_Dish);
-                s.Get(() =>
-                {
-                    var cell = (ViewCell)s.Find<ListView>("SearchBody").TemplatedItems[0];
-                    var frame = AppSession.Walk(cell.View).OfType<Frame>().Single();
-                    ((TapGestureRecognizer)frame.GestureRecognizers[0]).SendTapped(frame);
-                    return 0;
-                });
-                s.Idle();
+                s.Tap("Taco al pastor");
                 Assert.Equal(("Taco al pastor", true), (menu.DishName, menu.DishMode));
             }
         }

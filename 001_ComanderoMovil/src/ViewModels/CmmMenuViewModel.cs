@@ -668,13 +668,4 @@ namespace ComanderoMovil.ViewModels
             await App.DataManager.SaveExceptionAsync(new ExceptionModel { Fecha = DateTime.Now.ToString(), View = 4, Mensaje = "CmmMenuViewModel -> " + where + " " + ex.Message });
         }
     }
-
-    /// <summary>
-    /// A search result: the dish's id and name.
-    /// </summary>
-    public class DishSearchModel
-    {
-        public int ID_Dish { get; set; }
-        public string Name_Dish { get; set; }
-    }
 }
