@@ -143,7 +143,7 @@ namespace ComanderoMovil.Tests
         public void AssertAlert(string text, int seconds = 20)
         {
             Assert.True(P.WaitFor(() => P.Alerts.Any(a => a.Message != null && a.Message.Contains(text)), TimeSpan.FromSeconds(seconds)),
-                "no alert '" + text + "'; alerts: " + string.Join(" | ", P.Alerts.Select(a => a.Message)));
+                "no alert '" + text + "'; seen: " + string.Join(" | ", P.Output));
         }
 
         public bool Alerted(string text) => P.Alerts.Any(a => a.Message != null && a.Message.Contains(text));

@@ -25,7 +25,12 @@ namespace ComanderoMovil.Data
                 typeof(EventPriceModel), typeof(NewOrderModel), typeof(OrderDishesModel), typeof(OrderDishModifiersModel));
         }
 
-        Task<T> Run<T>(Func<T> query) => Task.Run(() => { lock (db) return query(); });
+        // Yields first, so a caller's await never goes on before the caller's own work is done.
+        async Task<T> Run<T>(Func<T> query)
+        {
+            await Task.Yield();
+            return await Task.Run(() => { lock (db) return query(); });
+        }
 
         void Delete<T>() { lock (db) db.DeleteAll<T>(); }
 
