@@ -247,5 +247,19 @@ namespace ComanderoMovil.Tests
                 Assert.Equal((301, 30m), (body.Dishes.Single().DishId, body.Dishes.Single().Total));
             }
         }
+    
+        [Fact]
+        public void ATerminalThatLocksAfterEachOperationGoesToLoginAfterASend()
+        {
+            using (var s = new AppSession())
+            {
+                s.Call("user/UpdateConfigSystemByTerminalId", new[] { new { Id_Terminal = 1, Id_Configuracion = 77, Valor = "True" } });
+                NewTable(s, "9");
+                Pick(s, "Alimentos", "Cocina", "Taco al pastor", "btnSiguiente");
+                Send(s);
+                s.Page<LogInView>();
+                Assert.Contains(s.OpenOrders(), o => (int)o["OrderNumber"] == 5);
+            }
+        }
     }
 }
