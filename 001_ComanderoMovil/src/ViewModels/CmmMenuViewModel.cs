@@ -46,6 +46,9 @@ namespace ComanderoMovil.ViewModels
         int sizeId;
         string sizeName = string.Empty;
         int time = 1;
+        int tileHeight;
+        int tilesPerRow;
+        int tileFontSize;
         List<GroupingHelper<string, DishModifierModel>> levels = new List<GroupingHelper<string, DishModifierModel>>();
         List<List<DishModifierModel>> selected = new List<List<DishModifierModel>>();
         int levelIndex;
@@ -171,6 +174,9 @@ namespace ComanderoMovil.ViewModels
             groups = catalogs.GetAllGroups().ToList();
             Task.Run(async () => dishes = await App.DataManager.GetAllDishesAsync()).Wait();
             Task.Run(async () => VisibleTime = (await App.DataManager.GetAllKeyConfigbyKeyAsync("Time"))?.Value == "True").Wait();
+            tileHeight = Setting("BtnAlto", 80);
+            tilesPerRow = Setting("BtnAncho", 3);
+            tileFontSize = Setting("BtnTamanoFuente", App.TAMANO_LETRA_BOTON_MENU);
             DrawMenu();
         }
 
@@ -226,21 +232,18 @@ namespace ComanderoMovil.ViewModels
         }
 
         /// <summary>
-        /// Lays the tiles out row by row with the dish-button settings: BtnAncho tiles a row,
-        /// BtnAlto high, BtnTamanoFuente as their font size.
+        /// Lays the tiles out row by row with the dish-button settings read when the page opened:
+        /// BtnAncho tiles a row, BtnAlto high, BtnTamanoFuente as their font size.
         /// </summary>
         void DrawTiles(Grid grid, List<(string Text, string Color, ICommand Command, object Parameter)> tiles)
         {
-            int height = Setting("BtnAlto", 80);
-            int perRow = Setting("BtnAncho", 3);
-            int font = Setting("BtnTamanoFuente", App.TAMANO_LETRA_BOTON_MENU);
             grid.Children.Clear();
             grid.RowDefinitions.Clear();
             grid.ColumnDefinitions.Clear();
-            for (int c = 0; c < perRow; c++)
+            for (int c = 0; c < tilesPerRow; c++)
                 grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
-            for (int r = 0; r < (tiles.Count + perRow - 1) / perRow; r++)
-                grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(height) });
+            for (int r = 0; r < (tiles.Count + tilesPerRow - 1) / tilesPerRow; r++)
+                grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(tileHeight) });
             for (int i = 0; i < tiles.Count; i++)
             {
                 var tile = new TapAnimationGrid
@@ -251,8 +254,8 @@ namespace ComanderoMovil.ViewModels
                     CommandParameter = tiles[i].Parameter,
                     BackgroundColor = Color.FromHex(string.IsNullOrEmpty(tiles[i].Color) ? "#6E3CBC" : tiles[i].Color)
                 };
-                tile.Children.Add(new Label { Text = tiles[i].Text, FontSize = font, TextColor = Color.White, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center });
-                grid.Children.Add(tile, i % perRow, i / perRow);
+                tile.Children.Add(new Label { Text = tiles[i].Text, FontSize = tileFontSize, TextColor = Color.White, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center });
+                grid.Children.Add(tile, i % tilesPerRow, i / tilesPerRow);
             }
         }
 
