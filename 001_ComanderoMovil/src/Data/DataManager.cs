@@ -10,7 +10,7 @@ namespace ComanderoMovil.Data
     /// <summary>
     /// The app's local SQLite database: settings by key, printers, catalog sync stamps, the error
     /// log, the ten menu catalogs and the local order store. Reads and saves run off the calling
-    /// thread, one at a time; a Delete runs at once, so one not awaited is done before the next Save.
+    /// thread, one at a time in call order; a Delete runs at once, so one not awaited is done before the next Save.
     /// </summary>
     public class DataManager
     {
@@ -25,11 +25,21 @@ namespace ComanderoMovil.Data
                 typeof(EventPriceModel), typeof(NewOrderModel), typeof(OrderDishesModel), typeof(OrderDishModifiersModel));
         }
 
-        // Yields first, so a caller's await never goes on before the caller's own work is done.
+        readonly object gate = new object();
+        Task queue = Task.CompletedTask;
+
+        // Queued in call order, so a read started after a save sees it; yields first, so a
+        // caller's await never goes on before the caller's own work is done.
         async Task<T> Run<T>(Func<T> query)
         {
+            Task<T> task;
+            lock (gate)
+            {
+                task = queue.ContinueWith(_ => { lock (db) return query(); }, TaskScheduler.Default);
+                queue = task;
+            }
             await Task.Yield();
-            return await Task.Run(() => { lock (db) return query(); });
+            return await task;
         }
 
         void Delete<T>() { lock (db) db.DeleteAll<T>(); }
