@@ -26,7 +26,7 @@ namespace ComanderoMovil.Host
     /// one main loop thread (with its SynchronizationContext) on which every UI call, timer, animation
     /// frame and await continuation runs; Device.PlatformServices, Device.Info, the tablet idiom and the
     /// system resources; pages marked platform-enabled as they appear; alerts and action sheets answered
-    /// and recorded; and the lookups a person's finger would do (tap, type, back, read the screen).
+    /// and recorded; and the lookups a person's finger would do (tap, type, pull, back, read the screen).
     /// There is one per process (Xamarin.Forms' state is static): use <see cref="Instance"/>.
     /// Members may be called from any thread; they run their work on the loop and wait for it.
     /// </summary>
@@ -532,6 +532,20 @@ namespace ComanderoMovil.Host
                     if (TryTap(e))
                         return;
                 throw new ArgumentException("'" + nameOrText + "' (" + target.GetType().Name + ") has nothing tappable.");
+            });
+        }
+
+        /// <summary>Pulls down, as a finger would, the pull-to-refresh control with this x:Name on the
+        /// top page (its StartRefreshing). Throws when it is missing, hidden or pulls nothing.</summary>
+        public void Pull(string name)
+        {
+            Run(() =>
+            {
+                var element = Find(TopPage, name) ?? throw new ArgumentException("Nothing named '" + name + "' on the top page.");
+                EnsureShown(element);
+                var start = element.GetType().GetMethod("StartRefreshing", BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null)
+                    ?? throw new ArgumentException(Describe(element) + " can't be pulled.");
+                start.Invoke(element, null);
             });
         }
 

@@ -9,7 +9,7 @@ HeadlessPayment.Register();
 platform.StartApp(() => new ComanderoMovil.App());
 platform.WaitIdle(TimeSpan.FromSeconds(15));
 
-const string Help = "commands: set NAME TEXT | tap NAME-or-TEXT | choose TEXT | back | show | wait SECONDS";
+const string Help = "commands: set NAME TEXT | tap NAME-or-TEXT | pull NAME | choose TEXT | back | show | wait SECONDS";
 string line;
 while ((line = Console.ReadLine()) != null)
 {
@@ -34,6 +34,9 @@ while ((line = Console.ReadLine()) != null)
                 break;
             case "tap":
                 platform.Tap(rest);
+                break;
+            case "pull":
+                platform.Pull(rest);
                 break;
             case "choose":
                 platform.NextActionSheetChoice = rest;
