@@ -46,6 +46,10 @@ namespace ComanderoMovil.Tests
                 s.Login("5678");
                 s.Tap("BtnNewOrder");
                 s.AssertAlert("no tiene permiso para abrir una mesa");
+                AppSession.Save("URL", "127.0.0.1:1");
+                s.Tap("BtnNewOrder");
+                s.AssertAlert("HomeViewModel -> ToNewOrder Ocurrió un error.");
+                AppSession.Save("URL", s.Url);
                 s.Tap("BtnLogOut");
                 s.Login();
                 s.Tap("BtnNewOrder");
@@ -71,6 +75,10 @@ namespace ComanderoMovil.Tests
                 s.Login("5678");
                 s.Tap("BtnToGo");
                 s.AssertAlert("no tiene permiso para abrir una cuenta para llevar");
+                AppSession.Save("URL", "127.0.0.1:1");
+                s.Tap("BtnToGo");
+                s.AssertAlert("HomeViewModel -> ToDishesView Ocurrió un error.");
+                AppSession.Save("URL", s.Url);
                 s.Tap("BtnLogOut");
                 s.Login();
                 s.Tap("BtnToGo");
@@ -226,6 +234,11 @@ namespace ComanderoMovil.Tests
                 s.Page<PopUpAskCustomTip>();
                 s.Set("ExtraCustomTip", "12.345");
                 Assert.Null(s.Get(() => s.Find<Entry>("ExtraCustomTip").Text));
+                s.Tap("btnAceptExtraCustomTip");
+                s.AssertAlert("Favor de capturar un monto de propina mayor a cero");
+                s.Page<PopUpAskCustomTip>();
+                AppSession.P.ClearRecords();
+                s.Set("ExtraCustomTip", "0");
                 s.Tap("btnAceptExtraCustomTip");
                 s.AssertAlert("Favor de capturar un monto de propina mayor a cero");
                 s.Page<PopUpAskCustomTip>();

@@ -61,6 +61,19 @@ namespace ComanderoMovil.Tests
                 var steps = s.Get(() => s.Find<SfStepProgressBar>("stepProgress").Children.Cast<StepView>().Select(v => v.Status).ToList());
                 Assert.Equal(10, steps.Count);
                 Assert.Equal(StepStatus.Completed, steps[9]);
+
+                // Dishes changed, their groups not, and a price-list stamp only on the server.
+                var stamps = App.DataManager.GetAllCatalogAsync().Result;
+                App.DataManager.DeleteCatalog();
+                foreach (var stamp in stamps.Where(c => c.Catalog != "ListaPrecios"))
+                {
+                    stamp.Rows += stamp.Catalog == "Platillo" ? 1 : 0;
+                    App.DataManager.SaveCatalogAsync(stamp).Wait();
+                }
+                AppSession.P.ClearRecords();
+                s.Tap("BtnSync");
+                s.AssertAlert("Se actualizaron los catálogos.", 60);
+                Assert.Equal("Pizzas", App.DataManager.GetAllDishByID(101).Result[0].GroupName);
             }
         }
 
@@ -203,8 +216,18 @@ namespace ComanderoMovil.Tests
                 var groups = App.DataManager.GetAllCatalogAsync().Result.Single(c => c.Catalog == "Grupo");
                 groups.Rows += 1;
                 App.DataManager.SaveCatalogAsync(groups).Wait();
-                s.Restart();
+                AppSession.Save("PrinterForPaidReceipt", "CAJA1");
+                AppSession.P.ClearRecords();
+                AppSession.P.StartApp(() => new App());
                 s.AssertAlert("cambios en el menú");
+
+                // Saved from the configuration view while the sync still runs.
+                s.Page<Config>();
+                Assert.True(AppSession.P.WaitFor(() => s.Get(() => s.Find<SfStepProgressBar>("stepProgress").Children.Cast<StepView>().First().Status == StepStatus.Completed), System.TimeSpan.FromSeconds(30)));
+                AppSession.P.Tap("BtnConfigMode");
+                AppSession.P.Tap("BtnSave");
+                s.AssertAlert("Se guardaron los datos correctamente.");
+                Assert.Equal("CAJA1", AppSession.Setting("PrinterForPaidReceipt"));
             }
         }
     }

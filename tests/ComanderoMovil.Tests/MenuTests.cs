@@ -68,6 +68,10 @@ namespace ComanderoMovil.Tests
                 Assert.Equal(new[] { 195m, 99.5m }, menu.Order.Dishes.Select(d => d.Total));
                 s.Tap("BtnCart");
                 Assert.True(s.Shows("Total: ¤294.50") || s.Shows("294.50"));
+                AppSession.Save("URL", "127.0.0.1:1");
+                s.Tap("BtnOrdenar");
+                s.AssertAlert("PopUpChargueView -> CreateOrder Ocurrió un error.", 30);
+                AppSession.Save("URL", s.Url);
                 s.Tap("BtnOrdenar");
                 s.Page<HomeView>();
                 s.Idle();

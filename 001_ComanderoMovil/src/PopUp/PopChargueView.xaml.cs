@@ -534,9 +534,14 @@ namespace ComanderoMovil.PopUp
                 }
                 else
                 {
-                    inOrder = false;
-                    BtnOrdenar.IsEnabled = true;
-                    IsBusy = false;
+                    // The guards stay set while the generic error is retried, so a tap can't
+                    // send the order again meanwhile.
+                    if (t.Message != "Ocurrió un error en la aplicación." || vez >= 2)
+                    {
+                        inOrder = false;
+                        BtnOrdenar.IsEnabled = true;
+                        IsBusy = false;
+                    }
                     // This exact text is the only reply treated as worth retrying; any other
                     // message is shown once.
                     if (t.Message == "Ocurrió un error en la aplicación.")
@@ -561,11 +566,18 @@ namespace ComanderoMovil.PopUp
                     }
                 }
             }
+            else
+            {
+                // CreateOrder has shown why; the guards are cleared so the order can be sent again.
+                inOrder = false;
+                BtnOrdenar.IsEnabled = true;
+                IsBusy = false;
+            }
         }
 
         /// <summary>
         /// Builds the order body and posts it. Returns null when there is no connection or any
-        /// exception, and Ordenar then does nothing and leaves the guards as they are.
+        /// exception, and Ordenar then only clears the guards.
         /// </summary>
         public async Task<Response> CreateOrder()
         {
@@ -677,9 +689,9 @@ namespace ComanderoMovil.PopUp
                         IsOnlyOneSize = item.IsOnlyOneSize,
                         Total = item.Total,
                     };
-                    // The search covers only the first character, so index is 0 or -1 and always
-                    // becomes the full length; the whole description is sent.
-                    var index = item.Description.IndexOf("**", 0, 1);
+                    // The description is cut at a "**" marker; without one, or with one at the
+                    // start, the whole description is sent.
+                    var index = item.Description.IndexOf("**");
                     if (index < 1)
                         index = item.Description.Length;
                     platillo.Description = item.Description.Substring(0, index);

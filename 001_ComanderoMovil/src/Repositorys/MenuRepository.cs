@@ -140,8 +140,7 @@ namespace ComanderoMovil.Repositorys
                         {
                             // Groups are handled before dishes because SaveMenu(6) labels each
                             // dish from Menu.Groups. If groups were not downloaded in this run,
-                            // Menu.Groups holds only what is already in memory. With just the
-                            // constructor's empty list, every dish gets the "Otro" name.
+                            // SaveMenu(6) labels the dishes from the stored groups instead.
                             if (SyncGrupoServidor.LastCatalog != SyncGrupoLocal.LastCatalog || SyncGrupoServidor.Rows != SyncGrupoLocal.Rows)
                             {
                                 HttpHelper<List<GroupModel>> helperGroup = new HttpHelper<List<GroupModel>>();
@@ -358,15 +357,15 @@ namespace ComanderoMovil.Repositorys
                         SyncCatalog SyncListaPreciosDetalleServidor = resultSync.Where(x => x.Catalog == "ListaPreciosDetalle").FirstOrDefault();
 
                         // Event prices depend on three sync entries: event, price list and price
-                        // list detail. A change in any one of them reloads the whole event price
-                        // table from a single endpoint.
+                        // list detail. A change in any one of them, or an entry on one side only,
+                        // reloads the whole event price table from a single endpoint.
                         if (SyncEventoServidor != null || SyncListaPreciosServidor != null || SyncListaPreciosDetalleServidor != null)
                         {
                             if (SyncEventoLocal != null || SyncListaPreciosLocal != null || SyncListaPreciosDetalleLocal != null)
                             {
-                                if (SyncEventoServidor.LastCatalog != SyncEventoLocal.LastCatalog || 
-                                    SyncListaPreciosServidor.LastCatalog != SyncListaPreciosLocal.LastCatalog || 
-                                    SyncListaPreciosDetalleServidor.LastCatalog != SyncListaPreciosDetalleLocal.LastCatalog)
+                                if (SyncEventoServidor?.LastCatalog != SyncEventoLocal?.LastCatalog || 
+                                    SyncListaPreciosServidor?.LastCatalog != SyncListaPreciosLocal?.LastCatalog || 
+                                    SyncListaPreciosDetalleServidor?.LastCatalog != SyncListaPreciosDetalleLocal?.LastCatalog)
                                 {
                                     HttpHelper<List<EventPriceModel>> helperEventPrice = new HttpHelper<List<EventPriceModel>>();
                                     string Url12 = await Texts.GetURL(26);
@@ -460,19 +459,21 @@ namespace ComanderoMovil.Repositorys
                     }
                     break;
                 case 6:
+                    // Groups not downloaded in this run are read from local storage.
+                    List<GroupModel> groups = Menu.Groups.Count > 0 ? Menu.Groups : await App.DataManager.GetAllExistingGroupsAsync();
                     foreach (DishModel dish in Menu.Dishes)
                     {
-                        // Linear search over Menu.Groups for each dish. The first match wins if
+                        // Linear search over the groups for each dish. The first match wins if
                         // ids repeat.
-                        GroupModel group = Menu.Groups.Where(x => x.Id == dish.GroupId).FirstOrDefault();
+                        GroupModel group = groups.Where(x => x.Id == dish.GroupId).FirstOrDefault();
                         if (group != null)
                         {
                             dish.GroupName = group.Name;
                         }
                         else
                         {
-                            // Dishes whose group is not in Menu.Groups are stored under this fixed
-                            // name instead of a null one.
+                            // Dishes whose group is not among the groups are stored under this
+                            // fixed name instead of a null one.
                             dish.GroupName = "Otro";
                         }
                         await App.DataManager.SaveDishAsync(dish);

@@ -346,9 +346,9 @@ namespace ComanderoMovil.ViewModels
 
         /// <summary>
         /// The mode flag selects the starting state. When it is false, the screen shows sync and
-        /// starts a catalog sync straight away. When it is true, it shows configuration and loads
-        /// only the printer list. readConfig is async void and not awaited, so these start while
-        /// the settings are still loading.
+        /// starts a catalog sync straight away. When it is true, it shows configuration. Either
+        /// way the printer list is loaded. readConfig is async void and not awaited, so these
+        /// start while the settings are still loading.
         /// </summary>
         public ConfigViewModel(INavigation navigation, Config conf, bool mode)
         {
@@ -385,6 +385,8 @@ namespace ComanderoMovil.ViewModels
             readConfig();
             if (!mode)
             {
+                // Loaded now too, so a save before the sync ends keeps the stored printer.
+                this.SetPrintersToPaidTicket();
                 SyncCatal();
             }
             else
@@ -1026,8 +1028,7 @@ namespace ComanderoMovil.ViewModels
                     config.key = "PrintCommandWhenClosingOnOrdersToGo";
                     config.Value = PrintCommandWhenClosingOnOrdersToGo.ToString();
                     await App.DataManager.SaveConfigAsync(config);
-                    // This is saved even when the printer list was never loaded. In that case the
-                    // value is null, or whatever SetPrintersToPaidTicket last set.
+                    // The value SetPrintersToPaidTicket last loaded, or the one picked since.
                     config.key = "PrinterForPaidReceipt";
                     config.Value = PrinterForPaidReceipt;
                     await App.DataManager.SaveConfigAsync(config);
@@ -1140,7 +1141,7 @@ namespace ComanderoMovil.ViewModels
         /// Writes only URL and Server, so a sync can reach the server without the size checks
         /// BtnSave applies. Everything else stays as last saved.
         /// </summary>
-        async void Save()
+        async System.Threading.Tasks.Task Save()
         {
             IsBusy = true;
             try
@@ -1175,11 +1176,9 @@ namespace ComanderoMovil.ViewModels
         {
             try
             {
-                // Save is async void and is not awaited, so SyncCatal can start before URL and
-                // Server are written. SyncCatal's own URL check reads the store and may see the
-                // previous value. Exceptions thrown inside Save after its first await are not
-                // caught by this try either.
-                Save();
+                // Save is awaited, so SyncCatal's own URL check reads the URL and Server just
+                // written.
+                await Save();
                 Configb = false;
                 Sync = !Configb;
                 SyncCatal();

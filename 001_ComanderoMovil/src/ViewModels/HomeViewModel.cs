@@ -629,10 +629,8 @@ namespace ComanderoMovil.ViewModels
                 decimal extraCustomTip = 0m;
                 if (isCustomTip)
                 {
-                    // Any text that parses as a decimal is accepted here, including zero or a
-                    // negative number, even though the message asks for an amount greater than
-                    // zero.
-                    if (!decimal.TryParse(ExtraCustomTip, out extraCustomTip))
+                    // Only text that parses as a decimal greater than zero is accepted here.
+                    if (!decimal.TryParse(ExtraCustomTip, out extraCustomTip) || extraCustomTip <= 0)
                     {
                         return new Response() { IsSuccess = false, Message = "Favor de capturar un monto de propina mayor a cero" };
                     }
@@ -929,8 +927,7 @@ namespace ComanderoMovil.ViewModels
 
 
                 popUp = new PopUpSelectionActionToShareTicket(this);
-                // The retry after a failure opens the e-mail popup, not the share-action popup.
-                await ShowPopUpAskEmailsToShareTicket();
+                await ShowPopUpSelectionActionToShareTicket();
             }
         }
 
@@ -1360,7 +1357,7 @@ namespace ComanderoMovil.ViewModels
                     orderRow++;
                     Label labelHora = new Label
                     {
-                        Text = "Hora: " + item.OpenedDate.ToString("HH:mm tt"),
+                        Text = "Hora: " + item.OpenedDate.ToString("hh:mm tt"),
                         FontSize = sizeFontLabel,
                         TextColor = Color.White,
                         FontFamily = "{StaticResource Graphik-SemiBold}",
@@ -1439,56 +1436,71 @@ namespace ComanderoMovil.ViewModels
         /// <param name="sender"></param>
         private async void ToNewOrder(object sender)
         {
-            //------------------ Creamos cliente para la peticion ------------------ 
-            HttpClient client0 = new HttpClient();
-
-            //------------------ Asignamos la url para hacer la peticion ------------------ 
-            string url0 = await App.Texts.GetURL((int)URLMethods.CheckPermisionForCreateOrder);
-
-            //------------------ Mandamos el usuario ------------------ 
-            var content = new System.Net.Http.StringContent
-                    (Newtonsoft.Json.JsonConvert.SerializeObject(App.User.Id.ToString()), Encoding.UTF8, "application/json");
-
-
-            //------------------ Asignamos el resultado de la peticion ------------------ 
-            Response result0 = Newtonsoft.Json.JsonConvert.DeserializeObject<Response>
-                (await (await client0.PostAsync(url0, content)).Content.ReadAsStringAsync());
-
-            //------------------ Validamos que el objeto tenga una conexion exitosa con el metodo ------------------ 
-            if (!result0.IsSuccess)
+            try
             {
-                AlertHelper.DisplayAlert((int)ModalType.Popup, result0.Message);
-            }
-            else
-            {
-                //------------------ Si tiene permiso mostramos u ocultamos la captura, si no mostramos un mensaje ------------------ 
-                if (Convert.ToBoolean(result0.Result.ToString()))
+                //------------------ Creamos cliente para la peticion ------------------ 
+                HttpClient client0 = new HttpClient();
+
+                //------------------ Asignamos la url para hacer la peticion ------------------ 
+                string url0 = await App.Texts.GetURL((int)URLMethods.CheckPermisionForCreateOrder);
+
+                //------------------ Mandamos el usuario ------------------ 
+                var content = new System.Net.Http.StringContent
+                        (Newtonsoft.Json.JsonConvert.SerializeObject(App.User.Id.ToString()), Encoding.UTF8, "application/json");
+
+
+                //------------------ Asignamos el resultado de la peticion ------------------ 
+                Response result0 = Newtonsoft.Json.JsonConvert.DeserializeObject<Response>
+                    (await (await client0.PostAsync(url0, content)).Content.ReadAsStringAsync());
+
+                //------------------ Validamos que el objeto tenga una conexion exitosa con el metodo ------------------ 
+                if (!result0.IsSuccess)
                 {
-                    if (!Mostrando)
-                    {
-                        NewOrder = true;
-                        Mostrando = true;
-                        Esconder = !Mostrando;
-                    }
-                    else
-                    {
-                        // If another panel holds Mostrando, this tap does nothing.
-                        if (NewOrder)
-                        {
-                            NewOrder = false;
-                            Mostrando = false;
-                            Esconder = !Mostrando;
-                        }
-                    }
-
-                    // Shows the customer-name field on the dine-in panel only when the app option
-                    // allows capturing a name.
-                    IsShowCustomerNameRest = App.PermiteCapturarNombreDeClienteEnOrdenMesa;
+                    AlertHelper.DisplayAlert((int)ModalType.Popup, result0.Message);
                 }
                 else
                 {
-                    AlertHelper.DisplayAlert((int)ModalType.Popup, App.Texts.Texts.Find(x => x.Name == "MsgNoAllowNewOrder").Text);
+                    //------------------ Si tiene permiso mostramos u ocultamos la captura, si no mostramos un mensaje ------------------ 
+                    if (Convert.ToBoolean(result0.Result.ToString()))
+                    {
+                        if (!Mostrando)
+                        {
+                            NewOrder = true;
+                            Mostrando = true;
+                            Esconder = !Mostrando;
+                        }
+                        else
+                        {
+                            // If another panel holds Mostrando, this tap does nothing.
+                            if (NewOrder)
+                            {
+                                NewOrder = false;
+                                Mostrando = false;
+                                Esconder = !Mostrando;
+                            }
+                        }
+
+                        // Shows the customer-name field on the dine-in panel only when the app
+                        // option allows capturing a name.
+                        IsShowCustomerNameRest = App.PermiteCapturarNombreDeClienteEnOrdenMesa;
+                    }
+                    else
+                    {
+                        AlertHelper.DisplayAlert((int)ModalType.Popup, App.Texts.Texts.Find(x => x.Name == "MsgNoAllowNewOrder").Text);
+                    }
                 }
+            }
+            catch (Exception exception)
+            {
+                AlertHelper.DisplayAlert((int)ModalType.Error, "HomeViewModel -> ToNewOrder Ocurrió un error.");
+
+
+                ExceptionModel exceptionModel = new ExceptionModel();
+                exceptionModel.Fecha = DateTime.Now.ToString();
+                exceptionModel.View = 2;
+                exceptionModel.Mensaje = "HomeViewModel -> ToNewOrder " + exception.Message;
+
+                await App.DataManager.SaveExceptionAsync(exceptionModel);
             }
         }
 
@@ -1533,50 +1545,65 @@ namespace ComanderoMovil.ViewModels
         /// <param name="sender"></param>
         private async void ToDishesView(object sender)
         {
-            //------------------ Creamos cliente para la peticion ------------------ 
-            HttpClient client0 = new HttpClient();
-
-            //------------------ Asignamos la url para hacer la peticion ------------------ 
-            string url0 = await App.Texts.GetURL((int)URLMethods.CheckPermisionForCreateOrderToGo);
-
-            //------------------ Mandamos el usuario ------------------ 
-            var content = new System.Net.Http.StringContent
-                (Newtonsoft.Json.JsonConvert.SerializeObject(App.User.Id.ToString()), Encoding.UTF8, "application/json");
-
-            //------------------ Asignamos el resultado de la peticion ------------------ 
-            Response result0 = Newtonsoft.Json.JsonConvert.DeserializeObject<Response>
-                (await (await client0.PostAsync(url0, content)).Content.ReadAsStringAsync());
-
-            //------------------ Validamos que el objeto tenga una conexion exitosa con el metodo ------------------ 
-            if (!result0.IsSuccess)
+            try
             {
-                AlertHelper.DisplayAlert((int)ModalType.Popup, result0.Message);
-            }
-            else
-            {
-                //------------------ Si tiene permiso mostramos u ocultamos la captura, si no mostramos un mensaje ------------------ 
-                if (Convert.ToBoolean(result0.Result.ToString()))
+                //------------------ Creamos cliente para la peticion ------------------ 
+                HttpClient client0 = new HttpClient();
+
+                //------------------ Asignamos la url para hacer la peticion ------------------ 
+                string url0 = await App.Texts.GetURL((int)URLMethods.CheckPermisionForCreateOrderToGo);
+
+                //------------------ Mandamos el usuario ------------------ 
+                var content = new System.Net.Http.StringContent
+                    (Newtonsoft.Json.JsonConvert.SerializeObject(App.User.Id.ToString()), Encoding.UTF8, "application/json");
+
+                //------------------ Asignamos el resultado de la peticion ------------------ 
+                Response result0 = Newtonsoft.Json.JsonConvert.DeserializeObject<Response>
+                    (await (await client0.PostAsync(url0, content)).Content.ReadAsStringAsync());
+
+                //------------------ Validamos que el objeto tenga una conexion exitosa con el metodo ------------------ 
+                if (!result0.IsSuccess)
                 {
-                    if (!Mostrando)
-                    {
-                        NewOrderToGO = true;
-                        Mostrando = true;
-                        Esconder = !Mostrando;
-                    }
-                    else
-                    {
-                        if (NewOrderToGO)
-                        {
-                            NewOrderToGO = false;
-                            Mostrando = false;
-                            Esconder = !Mostrando;
-                        }
-                    }
+                    AlertHelper.DisplayAlert((int)ModalType.Popup, result0.Message);
                 }
                 else
                 {
-                    AlertHelper.DisplayAlert((int)ModalType.Popup, App.Texts.Texts.Find(x => x.Name == "MsgNoAllowNewOrderToGo").Text);
+                    //------------------ Si tiene permiso mostramos u ocultamos la captura, si no mostramos un mensaje ------------------ 
+                    if (Convert.ToBoolean(result0.Result.ToString()))
+                    {
+                        if (!Mostrando)
+                        {
+                            NewOrderToGO = true;
+                            Mostrando = true;
+                            Esconder = !Mostrando;
+                        }
+                        else
+                        {
+                            if (NewOrderToGO)
+                            {
+                                NewOrderToGO = false;
+                                Mostrando = false;
+                                Esconder = !Mostrando;
+                            }
+                        }
+                    }
+                    else
+                    {
+                        AlertHelper.DisplayAlert((int)ModalType.Popup, App.Texts.Texts.Find(x => x.Name == "MsgNoAllowNewOrderToGo").Text);
+                    }
                 }
+            }
+            catch (Exception exception)
+            {
+                AlertHelper.DisplayAlert((int)ModalType.Error, "HomeViewModel -> ToDishesView Ocurrió un error.");
+
+
+                ExceptionModel exceptionModel = new ExceptionModel();
+                exceptionModel.Fecha = DateTime.Now.ToString();
+                exceptionModel.View = 2;
+                exceptionModel.Mensaje = "HomeViewModel -> ToDishesView " + exception.Message;
+
+                await App.DataManager.SaveExceptionAsync(exceptionModel);
             }
         }
 

@@ -164,13 +164,12 @@ namespace ComanderoMovil.Views
         }
 
         /// <summary>
-        /// Layout work runs only when the width changes, and the base call is skipped too, so a
-        /// height-only change never reaches UpdateLayout; the cached width keeps repeated
-        /// allocations with the same width from redoing the layout.
+        /// Layout work runs only when the width or the height changes; the cached size keeps
+        /// repeated allocations of the same size from redoing the layout.
         /// </summary>
         protected override void OnSizeAllocated(double width, double height)
         {
-            if (this.width != width)
+            if (this.width != width || this.height != height)
             {
                 base.OnSizeAllocated(width, height);
                 this.width = width;
