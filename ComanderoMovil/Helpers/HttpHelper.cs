@@ -27,8 +27,7 @@ namespace ComanderoMovil.Helpers
             response.EnsureSuccessStatusCode();
             string result = await response.Content.ReadAsStringAsync();
 
-            var objectToResturn = JsonConvert.DeserializeObject<T>(result);
-            return objectToResturn;
+            return JsonConvert.DeserializeObject<T>(result);
         }
     }
 }

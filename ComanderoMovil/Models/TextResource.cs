@@ -81,7 +81,7 @@ namespace ComanderoMovil.Models
             Texts.Add(new ItemText { Name = "LblSortTitle", Text = "Ordenar" });
             Texts.Add(new ItemText { Name = "ChkSortTimeUp", Text = "Hora Ascendente" });
             Texts.Add(new ItemText { Name = "ChkSortTimeDown", Text = "Hora Descendente" });
-            Texts.Add(new ItemText { Name = "ChkSortOrderTypeUo", Text = "Tipo Orden Ascendente" });
+            Texts.Add(new ItemText { Name = "ChkSortOrderTypeUp", Text = "Tipo Orden Ascendente" });
             Texts.Add(new ItemText { Name = "ChkSortOrderTypeDown", Text = "Tipo Orden Descendente" });
             Texts.Add(new ItemText { Name = "BtnSortAcept", Text = "Aceptar" });
 

@@ -187,7 +187,7 @@ namespace ComanderoMovil.PopUp
             GridPersonHeader.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
             GridPersonHeader.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(80) });
 
-            Label labelc = new Label
+            Label labelQuantity = new Label
             {
                 Text = "Cant.",
                 FontSize = 16,
@@ -196,10 +196,10 @@ namespace ComanderoMovil.PopUp
                 HorizontalTextAlignment = TextAlignment.Center,
                 VerticalOptions = LayoutOptions.Center
             };
-            GridPersonHeader.Children.Add(labelc, 0, 0);
+            GridPersonHeader.Children.Add(labelQuantity, 0, 0);
             if (MenuViewModel.VisibleTime)
             {
-                Label labelc2 = new Label
+                Label labelTime = new Label
                 {
                     Text = "Tiempo",
                     FontSize = 16,
@@ -208,7 +208,7 @@ namespace ComanderoMovil.PopUp
                     HorizontalTextAlignment = TextAlignment.Center,
                     VerticalOptions = LayoutOptions.Center
                 };
-                GridPersonHeader.Children.Add(labelc2, 1, 0);
+                GridPersonHeader.Children.Add(labelTime, 1, 0);
             }
 
             Label labelName = new Label
@@ -222,7 +222,7 @@ namespace ComanderoMovil.PopUp
             };
             GridPersonHeader.Children.Add(labelName, 1 + correcion, 0);
 
-            Label labelVolume = new Label
+            Label labelPrice = new Label
             {
                 Text = "Precio",
                 FontSize = 16,
@@ -231,7 +231,7 @@ namespace ComanderoMovil.PopUp
                 HorizontalTextAlignment = TextAlignment.Center,
                 VerticalOptions = LayoutOptions.Center
             };
-            GridPersonHeader.Children.Add(labelVolume, 2 + correcion, 0);
+            GridPersonHeader.Children.Add(labelPrice, 2 + correcion, 0);
         }
 
         /// <summary>
@@ -371,13 +371,13 @@ namespace ComanderoMovil.PopUp
                     }
                     #endregion
 
-                    var catIde = DeviceDisplay.MainDisplayInfo;
+                    var displayInfo = DeviceDisplay.MainDisplayInfo;
 
                     // Estimates extra wrapped lines from text length to size the row. In portrait
                     // a 35-character description gives 35 / 10 = 3, and 35 % 15 = 5 adds nothing,
                     // so the height is 70 + 30 = 100.
                     var row = 0;
-                    if (catIde.Orientation == DisplayOrientation.Portrait)
+                    if (displayInfo.Orientation == DisplayOrientation.Portrait)
                     {
                         row = descriptionPlatillo.Length / 10;
                         if ((descriptionPlatillo.Length % 15) == 0)
@@ -606,9 +606,9 @@ namespace ComanderoMovil.PopUp
                     var rnd = new Random();
                     // Waits a random 1 to 8 whole seconds before each send, including each retry.
                     await Task.Delay(rnd.Next(1, 9) * 1000);
-                    var respose = await client.PostAsync(url, new StringContent(JsonConvert.SerializeObject(newOrder), Encoding.UTF8, "application/json"));
+                    var response = await client.PostAsync(url, new StringContent(JsonConvert.SerializeObject(newOrder), Encoding.UTF8, "application/json"));
                     // The reply body is parsed as Response whatever the HTTP status code.
-                    return JsonConvert.DeserializeObject<Response>(await respose.Content.ReadAsStringAsync());
+                    return JsonConvert.DeserializeObject<Response>(await response.Content.ReadAsStringAsync());
                 }
                 else
                 {

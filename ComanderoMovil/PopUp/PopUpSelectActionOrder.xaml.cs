@@ -59,11 +59,11 @@ namespace ComanderoMovil.PopUp
 				else
 				{
 					// Any other failure shows the returned message as is.
-					AlertHelper.DisplayAlert(5, responseClip.Message);
+					AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Mensaje, responseClip.Message);
 				}
             } else
             {
-				AlertHelper.DisplayAlert(5, "Ocurrió un error durante el envío del pago, favor de intentar nuevamente");
+				AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Mensaje, "Ocurrió un error durante el envío del pago, favor de intentar nuevamente");
             }
 		}
 
@@ -90,11 +90,11 @@ namespace ComanderoMovil.PopUp
                 }
                 else
                 {
-                    AlertHelper.DisplayAlert(5, responseSend.Message);
+                    AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Mensaje, responseSend.Message);
                 }
             } else
             {
-				AlertHelper.DisplayAlert(5, "Ocurrió un error durante el cierre de la orden, favor de intentar nuevamente");
+				AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Mensaje, "Ocurrió un error durante el cierre de la orden, favor de intentar nuevamente");
             }
         }
     }

@@ -40,10 +40,10 @@ namespace ComanderoMovil.PopUp {
                     // This popup is not closed here.
                     _homeViewModel.GetOrder();
                 } else {
-                    AlertHelper.DisplayAlert(5, response.Message);
+                    AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Mensaje, response.Message);
                 }
             } else {
-                AlertHelper.DisplayAlert(5, "Ocurrió un error durante el cierre de la orden, favor de intentar nuevamente");
+                AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Mensaje, "Ocurrió un error durante el cierre de la orden, favor de intentar nuevamente");
             }
         }
 
@@ -53,10 +53,10 @@ namespace ComanderoMovil.PopUp {
                 if(response.IsSuccess) {
                     _homeViewModel.GetOrder();
                 } else {
-                    AlertHelper.DisplayAlert(5, response.Message);
+                    AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Mensaje, response.Message);
                 }
             } else {
-                AlertHelper.DisplayAlert(5, "Ocurrió un error durante el cierre de la orden, favor de intentar nuevamente");
+                AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Mensaje, "Ocurrió un error durante el cierre de la orden, favor de intentar nuevamente");
             }
         }
 

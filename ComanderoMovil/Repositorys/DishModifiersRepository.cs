@@ -49,9 +49,9 @@ namespace ComanderoMovil.Repositorys
                      group m by new { m.LevelNumber} into theGroup
                      select new GroupingHelper<string, DishModifierModel>("Nivel: " + theGroup.Key.LevelNumber.ToString()));
 
-            ObservableCollection<GroupingHelper<string, DishModifierModel>> list2 = new ObservableCollection<GroupingHelper<string, DishModifierModel>>(groupedList);
+            ObservableCollection<GroupingHelper<string, DishModifierModel>> groups = new ObservableCollection<GroupingHelper<string, DishModifierModel>>(groupedList);
             //agregamos a los modificadores el minimo y máximo 
-            foreach (var item in list2)
+            foreach (var item in groups)
             {
                 foreach (var level in levelsbydish)
                 {
@@ -81,7 +81,7 @@ namespace ComanderoMovil.Repositorys
                     }
                 }
             }
-            return new ObservableCollection<GroupingHelper<string, DishModifierModel>>(list2);
+            return new ObservableCollection<GroupingHelper<string, DishModifierModel>>(groups);
         }
     }
 }

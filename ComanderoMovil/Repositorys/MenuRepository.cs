@@ -76,12 +76,12 @@ namespace ComanderoMovil.Repositorys
                     try
                     {
                         HttpHelper<List<SyncCatalog>> helperSync = new HttpHelper<List<SyncCatalog>>();
-                        String Url2 = await Texts.GetURL(11);
-                        resultSync = await helperSync.GetRestServiceDataAsync(Url2);
+                        String Url = await Texts.GetURL(11);
+                        resultSync = await helperSync.GetRestServiceDataAsync(Url);
                     }
                     catch
                     {
-                        AlertHelper.DisplayAlert(5, "No se pudo conectar a servidor");
+                        AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Mensaje, "No se pudo conectar a servidor");
                         viewModel.ChangeMode();
                     }
                     viewModel.IsBusy = false;
@@ -144,8 +144,8 @@ namespace ComanderoMovil.Repositorys
                             if (SyncGrupoServidor.LastCatalog != SyncGrupoLocal.LastCatalog || SyncGrupoServidor.Rows != SyncGrupoLocal.Rows)
                             {
                                 HttpHelper<List<GroupModel>> helperGroup = new HttpHelper<List<GroupModel>>();
-                                String Url2 = await Texts.GetURL(5);
-                                Menu.Groups = await helperGroup.GetRestServiceDataAsync(Url2);
+                                String Url = await Texts.GetURL(5);
+                                Menu.Groups = await helperGroup.GetRestServiceDataAsync(Url);
                                 if ((await App.DataManager.GetAllExistingGroupsAsync()).Count > 0)
                                 {
                                     App.DataManager.DeleteGroups();
@@ -156,8 +156,8 @@ namespace ComanderoMovil.Repositorys
                         if ((await App.DataManager.GetAllExistingGroupsAsync()).Count <= 0)
                         {
                             HttpHelper<List<GroupModel>> helperGroup = new HttpHelper<List<GroupModel>>();
-                            String Url2 = await Texts.GetURL(5);
-                            Menu.Groups = await helperGroup.GetRestServiceDataAsync(Url2);
+                            String Url = await Texts.GetURL(5);
+                            Menu.Groups = await helperGroup.GetRestServiceDataAsync(Url);
                             await SaveMenu(5);
                         }
                         viewModel.Conf.NextCatalog(1);
@@ -170,8 +170,8 @@ namespace ComanderoMovil.Repositorys
                             if (SyncPlatilloServidor.LastCatalog != SyncPlatilloLocal.LastCatalog || SyncPlatilloServidor.Rows != SyncPlatilloLocal.Rows)
                             {
                                 HttpHelper<List<DishModel>> helperDish = new HttpHelper<List<DishModel>>();
-                                String Url3 = await Texts.GetURL(6);
-                                Menu.Dishes = await helperDish.GetRestServiceDataAsync(Url3);
+                                String Url = await Texts.GetURL(6);
+                                Menu.Dishes = await helperDish.GetRestServiceDataAsync(Url);
                                 if ((await App.DataManager.GetAllDishesAsync()).Count > 0)
                                 {
                                     App.DataManager.DeleteDishes();
@@ -182,8 +182,8 @@ namespace ComanderoMovil.Repositorys
                         if ((await App.DataManager.GetAllDishesAsync()).Count <= 0)
                         {
                             HttpHelper<List<DishModel>> helperDish = new HttpHelper<List<DishModel>>();
-                            String Url3 = await Texts.GetURL(6);
-                            Menu.Dishes = await helperDish.GetRestServiceDataAsync(Url3);
+                            String Url = await Texts.GetURL(6);
+                            Menu.Dishes = await helperDish.GetRestServiceDataAsync(Url);
                             await SaveMenu(6);
                         }
                         viewModel.Conf.NextCatalog(2);
@@ -197,8 +197,8 @@ namespace ComanderoMovil.Repositorys
                         if (SyncModificadorRequeridoServidor != null && SyncModificadorRequeridoLocal != null && SyncModificadorRequeridoServidor.LastCatalog != SyncModificadorRequeridoLocal.LastCatalog)
                         {
                             HttpHelper<List<LevelModel>> helperLevel = new HttpHelper<List<LevelModel>>();
-                            String Url4 = await Texts.GetURL(7);
-                            Menu.Levels = await helperLevel.GetRestServiceDataAsync(Url4);
+                            String Url = await Texts.GetURL(7);
+                            Menu.Levels = await helperLevel.GetRestServiceDataAsync(Url);
                             if ((await App.DataManager.GetAllLevelsAsync()).Count > 0)
                             {
                                 App.DataManager.DeleteLevels();
@@ -208,8 +208,8 @@ namespace ComanderoMovil.Repositorys
                         if ((await App.DataManager.GetAllLevelsAsync()).Count <= 0)
                         {
                             HttpHelper<List<LevelModel>> helperLevel = new HttpHelper<List<LevelModel>>();
-                            String Url4 = await Texts.GetURL(7);
-                            Menu.Levels = await helperLevel.GetRestServiceDataAsync(Url4);
+                            String Url = await Texts.GetURL(7);
+                            Menu.Levels = await helperLevel.GetRestServiceDataAsync(Url);
                             await SaveMenu(7);
                         }
                         viewModel.Conf.NextCatalog(3);
@@ -221,8 +221,8 @@ namespace ComanderoMovil.Repositorys
                         if (SyncModificadorPlatilloServidor != null && SyncModificadorPlatilloLocal != null && SyncModificadorPlatilloServidor.LastCatalog != SyncModificadorPlatilloLocal.LastCatalog)
                         {
                             HttpHelper<List<DishModifierModel>> helperDishModifier = new HttpHelper<List<DishModifierModel>>();
-                            String Url5 = await Texts.GetURL(8);
-                            Menu.DishModifiers = await helperDishModifier.GetRestServiceDataAsync(Url5);
+                            String Url = await Texts.GetURL(8);
+                            Menu.DishModifiers = await helperDishModifier.GetRestServiceDataAsync(Url);
                             if ((await App.DataManager.GetAllDishModifiersAsync()).Count > 0)
                             {
                                 App.DataManager.DeleteDishModifiers();
@@ -232,8 +232,8 @@ namespace ComanderoMovil.Repositorys
                         if ((await App.DataManager.GetAllDishModifiersAsync()).Count <= 0)
                         {
                             HttpHelper<List<DishModifierModel>> helperDishModifier = new HttpHelper<List<DishModifierModel>>();
-                            String Url5 = await Texts.GetURL(8);
-                            Menu.DishModifiers = await helperDishModifier.GetRestServiceDataAsync(Url5);
+                            String Url = await Texts.GetURL(8);
+                            Menu.DishModifiers = await helperDishModifier.GetRestServiceDataAsync(Url);
                             await SaveMenu(8);
                         }
                         viewModel.Conf.NextCatalog(4);
@@ -245,8 +245,8 @@ namespace ComanderoMovil.Repositorys
                         if (SyncTamanoGrupoTamanoServidor != null && SyncTamanoGrupoTamanoLocal != null && SyncTamanoGrupoTamanoServidor.LastCatalog != SyncTamanoGrupoTamanoLocal.LastCatalog)
                         {
                             HttpHelper<List<GroupSizeModel>> helperGroupSize = new HttpHelper<List<GroupSizeModel>>();
-                            String Url6 = await Texts.GetURL(9);
-                            Menu.GroupSizes = await helperGroupSize.GetRestServiceDataAsync(Url6);
+                            String Url = await Texts.GetURL(9);
+                            Menu.GroupSizes = await helperGroupSize.GetRestServiceDataAsync(Url);
                             if ((await App.DataManager.GetAllGroupSizesAsync()).Count > 0)
                             {
                                 App.DataManager.DeleteGroupSizes();
@@ -256,8 +256,8 @@ namespace ComanderoMovil.Repositorys
                         if ((await App.DataManager.GetAllGroupSizesAsync()).Count <= 0)
                         {
                             HttpHelper<List<GroupSizeModel>> helperGroupSize = new HttpHelper<List<GroupSizeModel>>();
-                            String Url6 = await Texts.GetURL(9);
-                            Menu.GroupSizes = await helperGroupSize.GetRestServiceDataAsync(Url6);
+                            String Url = await Texts.GetURL(9);
+                            Menu.GroupSizes = await helperGroupSize.GetRestServiceDataAsync(Url);
                             await SaveMenu(9);
                         }
                         viewModel.Conf.NextCatalog(5);
@@ -269,8 +269,8 @@ namespace ComanderoMovil.Repositorys
                         if (SyncTamanoTamanoServidor != null && SyncTamanoTamanoLocal != null && SyncTamanoTamanoServidor.LastCatalog != SyncTamanoTamanoLocal.LastCatalog)
                         {
                             HttpHelper<List<SizesModel>> helperSize = new HttpHelper<List<SizesModel>>();
-                            String Url7 = await Texts.GetURL(10);
-                            Menu.Sizes = await helperSize.GetRestServiceDataAsync(Url7);
+                            String Url = await Texts.GetURL(10);
+                            Menu.Sizes = await helperSize.GetRestServiceDataAsync(Url);
                             if ((await App.DataManager.GetAllSizesAsync()).Count > 0)
                             {
                                 App.DataManager.DeleteSizes();
@@ -280,8 +280,8 @@ namespace ComanderoMovil.Repositorys
                         if ((await App.DataManager.GetAllSizesAsync()).Count <= 0)
                         {
                             HttpHelper<List<SizesModel>> helperSize = new HttpHelper<List<SizesModel>>();
-                            String Url7 = await Texts.GetURL(10);
-                            Menu.Sizes = await helperSize.GetRestServiceDataAsync(Url7);
+                            String Url = await Texts.GetURL(10);
+                            Menu.Sizes = await helperSize.GetRestServiceDataAsync(Url);
                             await SaveMenu(10);
                         }
                         viewModel.Conf.NextCatalog(6);
@@ -295,8 +295,8 @@ namespace ComanderoMovil.Repositorys
                             if (SyncDetalleHorarioProductoServidor.LastCatalog != SyncDetalleHorarioProductoLocal.LastCatalog)
                             {
                                 HttpHelper<List<DishScheduleDetailModel>> helperDishScheduleDetail = new HttpHelper<List<DishScheduleDetailModel>>();
-                                string Url10 = await Texts.GetURL(24);
-                                List<DishScheduleDetailModel> result = await helperDishScheduleDetail.GetRestServiceDataAsync(Url10);
+                                string Url = await Texts.GetURL(24);
+                                List<DishScheduleDetailModel> result = await helperDishScheduleDetail.GetRestServiceDataAsync(Url);
 
                                 Menu.DishScheduleDetails = result;
                                 if ((await App.DataManager.GetAllDishScheduleDetailsAsync()).Count > 0)
@@ -309,8 +309,8 @@ namespace ComanderoMovil.Repositorys
                         if ((await App.DataManager.GetAllDishScheduleDetailsAsync()).Count <= 0)
                         {
                             HttpHelper<List<DishScheduleDetailModel>> helperDishScheduleDetail = new HttpHelper<List<DishScheduleDetailModel>>();
-                            string Url10 = await Texts.GetURL(24);
-                            List<DishScheduleDetailModel> result = await helperDishScheduleDetail.GetRestServiceDataAsync(Url10);
+                            string Url = await Texts.GetURL(24);
+                            List<DishScheduleDetailModel> result = await helperDishScheduleDetail.GetRestServiceDataAsync(Url);
 
                             Menu.DishScheduleDetails = result;
                             await SaveMenu(24);
@@ -326,8 +326,8 @@ namespace ComanderoMovil.Repositorys
                             if (SyncPrecioTipoOrdenServidor.LastCatalog != SyncPrecioTipoOrdenLocal.LastCatalog)
                             {
                                 HttpHelper<List<OrderTypePriceModel>> helperOrderTypePrice = new HttpHelper<List<OrderTypePriceModel>>();
-                                string Url11 = await Texts.GetURL(25);
-                                List<OrderTypePriceModel> result = await helperOrderTypePrice.GetRestServiceDataAsync(Url11);
+                                string Url = await Texts.GetURL(25);
+                                List<OrderTypePriceModel> result = await helperOrderTypePrice.GetRestServiceDataAsync(Url);
 
                                 Menu.OrderTypePrices = result;
                                 if ((await App.DataManager.GetAllOrderTypePricesAsync()).Count > 0)
@@ -340,8 +340,8 @@ namespace ComanderoMovil.Repositorys
                         if ((await App.DataManager.GetAllOrderTypePricesAsync()).Count <= 0)
                         {
                             HttpHelper<List<OrderTypePriceModel>> helperOrderTypePrice = new HttpHelper<List<OrderTypePriceModel>>();
-                            string Url11 = await Texts.GetURL(25);
-                            List<OrderTypePriceModel> result = await helperOrderTypePrice.GetRestServiceDataAsync(Url11);
+                            string Url = await Texts.GetURL(25);
+                            List<OrderTypePriceModel> result = await helperOrderTypePrice.GetRestServiceDataAsync(Url);
 
                             Menu.OrderTypePrices = result;
                             await SaveMenu(25);
@@ -368,8 +368,8 @@ namespace ComanderoMovil.Repositorys
                                     SyncListaPreciosDetalleServidor?.LastCatalog != SyncListaPreciosDetalleLocal?.LastCatalog)
                                 {
                                     HttpHelper<List<EventPriceModel>> helperEventPrice = new HttpHelper<List<EventPriceModel>>();
-                                    string Url12 = await Texts.GetURL(26);
-                                    List<EventPriceModel> result = await helperEventPrice.GetRestServiceDataAsync(Url12);
+                                    string Url = await Texts.GetURL(26);
+                                    List<EventPriceModel> result = await helperEventPrice.GetRestServiceDataAsync(Url);
 
                                     Menu.EventPrices = result;
                                     if ((await App.DataManager.GetAllEventPricesAsync()).Count > 0)
@@ -383,8 +383,8 @@ namespace ComanderoMovil.Repositorys
                         if ((await App.DataManager.GetAllEventPricesAsync()).Count <= 0)
                         {
                             HttpHelper<List<EventPriceModel>> helperEventPrice = new HttpHelper<List<EventPriceModel>>();
-                            string Url12 = await Texts.GetURL(26);
-                            List<EventPriceModel> result = await helperEventPrice.GetRestServiceDataAsync(Url12);
+                            string Url = await Texts.GetURL(26);
+                            List<EventPriceModel> result = await helperEventPrice.GetRestServiceDataAsync(Url);
 
                             Menu.EventPrices = result;
                             await SaveMenu(26);
@@ -401,7 +401,7 @@ namespace ComanderoMovil.Repositorys
                         // DelMenu and SaveMenu go through App.DataManager, so it must be assigned
                         // again before either runs after a completed sync.
                         App.DataManager = null;
-                        AlertHelper.DisplayAlert(4, "Se actualizaron los catálogos.");
+                        AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Éxito, "Se actualizaron los catálogos.");
                     }
                 }
                 catch(Exception e)
@@ -416,7 +416,7 @@ namespace ComanderoMovil.Repositorys
             }
             else
             {
-                AlertHelper.DisplayAlert(3, "Error en sincronizacion.");
+                AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Error, "Error en sincronizacion.");
             }
         }
 

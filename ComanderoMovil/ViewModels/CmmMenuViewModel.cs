@@ -331,7 +331,7 @@ namespace ComanderoMovil.ViewModels
                 IsBusy = false;
                 if (!response.IsSuccess || !Convert.ToBoolean(response.Result.ToString()))
                 {
-                    AlertHelper.DisplayAlert(2, string.IsNullOrEmpty(response.Message) ? "Clave de gerente incorrecta" : response.Message);
+                    AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Alert, string.IsNullOrEmpty(response.Message) ? "Clave de gerente incorrecta" : response.Message);
                     PasswordManager = string.Empty;
                     return;
                 }
@@ -341,7 +341,7 @@ namespace ComanderoMovil.ViewModels
             catch (Exception ex)
             {
                 IsBusy = false;
-                AlertHelper.DisplayAlert(5, "No se pudo conectar a servidor");
+                AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Mensaje, "No se pudo conectar a servidor");
                 await Log("AceptAskCode", ex);
             }
         }
@@ -350,7 +350,7 @@ namespace ComanderoMovil.ViewModels
         {
             if (!decimal.TryParse(CustomPrice, out decimal price) || price <= 0)
             {
-                AlertHelper.DisplayAlert(2, "Capture un precio mayor a cero");
+                AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Alert, "Capture un precio mayor a cero");
                 return;
             }
             askPrice.closePopUp();
@@ -365,7 +365,7 @@ namespace ComanderoMovil.ViewModels
         {
             if (!decimal.TryParse(CustomWeight, out decimal weight) || weight <= 0)
             {
-                AlertHelper.DisplayAlert(2, "Capture un peso mayor a cero");
+                AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Alert, "Capture un peso mayor a cero");
                 return;
             }
             askWeight.closePopUp();
@@ -464,7 +464,7 @@ namespace ComanderoMovil.ViewModels
                 level.Remove(modifier);
             else if (level.Count >= modifier.max)
             {
-                AlertHelper.DisplayAlert(2, string.Format("Solo puede elegir {0} modificador(es) en este nivel", modifier.max));
+                AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Alert, string.Format("Solo puede elegir {0} modificador(es) en este nivel", modifier.max));
                 return;
             }
             else
@@ -481,7 +481,7 @@ namespace ComanderoMovil.ViewModels
         {
             if (levels.Count > 0 && selected[levelIndex].Count < levels[levelIndex][0].min)
             {
-                AlertHelper.DisplayAlert(2, string.Format("Seleccione mínimo {0} modificador(es) en este nivel", levels[levelIndex][0].min));
+                AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Alert, string.Format("Seleccione mínimo {0} modificador(es) en este nivel", levels[levelIndex][0].min));
                 return;
             }
             if (levelIndex < levels.Count - 1)
@@ -667,7 +667,7 @@ namespace ComanderoMovil.ViewModels
 
         async Task Log(string where, Exception ex)
         {
-            AlertHelper.DisplayAlert(3, "CmmMenuViewModel -> " + where + " Ocurrió un error.");
+            AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Error, "CmmMenuViewModel -> " + where + " Ocurrió un error.");
             await App.DataManager.SaveExceptionAsync(new ExceptionModel { Fecha = DateTime.Now.ToString(), View = 4, Mensaje = "CmmMenuViewModel -> " + where + " " + ex.Message });
         }
     }

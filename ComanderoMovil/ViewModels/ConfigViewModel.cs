@@ -28,7 +28,7 @@ namespace ComanderoMovil.ViewModels
         /// Filled by GetExceptions. It is null until the log is first shown, and the delete handler
         /// relies on it.
         /// </summary>
-        List<ExceptionModel> Exep;
+        List<ExceptionModel> Exceptions;
 
         private string url;
         private string servicio;
@@ -44,7 +44,7 @@ namespace ComanderoMovil.ViewModels
         private bool printCommandWhenClosingOnOrdersToGo;
         private string printerForPaidReceipt;
         private ObservableCollection<string> listPrintersForPaidReceipt;
-        private bool configb;
+        private bool configMode;
         bool sync;
         private string snBankTerminal;
         private bool isTipEnabled;
@@ -54,7 +54,7 @@ namespace ComanderoMovil.ViewModels
         private bool isShareEnabled;
         private bool isAutoPrintReceiptEnabled;
         private bool isSplitPaymentEnabled;
-        private bool exceptionM;
+        private bool exceptionMode;
         private string deviceName;
 
         public string Url
@@ -138,13 +138,13 @@ namespace ComanderoMovil.ViewModels
             }
         }
 
-        public bool Configb
+        public bool ConfigMode
         {
-            get { return configb; }
+            get { return configMode; }
             set
             {
-                configb = value;
-                OnPropertyChanged("Configb");
+                configMode = value;
+                OnPropertyChanged("ConfigMode");
             }
         }
 
@@ -244,13 +244,13 @@ namespace ComanderoMovil.ViewModels
             }
         }
 
-        public bool ExceptionM
+        public bool ExceptionMode
         {
-            get { return exceptionM; }
+            get { return exceptionMode; }
             set
             {
-                exceptionM = value;
-                OnPropertyChanged("ExceptionM");
+                exceptionMode = value;
+                OnPropertyChanged("ExceptionMode");
             }
         }
 
@@ -376,11 +376,11 @@ namespace ComanderoMovil.ViewModels
             EditIsSplitPaymentEnabledCommand = new Command(EditIsSplitPaymentEnabled);
             ToConfigModeCommand = new Command(ToConfigMode);
             ToExceptionCommand = new Command(ToException);
-            // Sync is kept as the inverse of Configb here and in every place that changes Configb,
-            // apart from the exception-log toggles.
-            Configb = mode;
-            Sync = !Configb;
-            ExceptionM = false;
+            // Sync is kept as the inverse of ConfigMode here and in every place that changes
+            // ConfigMode, apart from the exception-log toggles.
+            ConfigMode = mode;
+            Sync = !ConfigMode;
+            ExceptionMode = false;
             Conf = conf;
             readConfig();
             if (!mode)
@@ -411,35 +411,34 @@ namespace ComanderoMovil.ViewModels
                 string action = await Application.Current.MainPage.DisplayActionSheet("Que desea Hacer", "Cancel", null, new[] { "Ver Mensaje", "Eliminar" });
                 if (action == "Eliminar")
                 {
-                    // This aliases the list that GetExceptions loaded rather than copying it. The
-                    // whole log is deleted and then rewritten without the chosen entry. If saving
-                    // fails after the delete, the catch logs the new error, but the earlier
-                    // entries are already gone.
-                    var l = Exep;
-                    l.Remove(ex);
+                    // The entry is removed from the list that GetExceptions loaded. The whole log
+                    // is deleted and then rewritten without the chosen entry. If saving fails
+                    // after the delete, the catch logs the new error, but the earlier entries are
+                    // already gone.
+                    Exceptions.Remove(ex);
                     // Delete comes before save so the rewritten list does not sit beside the old
                     // rows. Swapping the order would wipe the new list.
                     App.DataManager.DeleteExceptions();
-                    await App.DataManager.SaveExceptionListAsync(l);
+                    await App.DataManager.SaveExceptionListAsync(Exceptions);
                     // The grid is rebuilt from the store rather than from the local list, so what
                     // is shown matches what was saved.
                     GetExceptions();
                 }
                 if (action == "Ver Mensaje")
                 {
-                    AlertHelper.DisplayAlert(5, ex.Mensaje);
+                    AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Mensaje, ex.Mensaje);
                 }
             }
             catch (Exception ez)
             {
-                AlertHelper.DisplayAlert(3, "ConfigViewModel -> SetExcepComand Ocurrió un error.");
-                ExceptionModel ex2 = new ExceptionModel
+                AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Error, "ConfigViewModel -> SetExcepComand Ocurrió un error.");
+                ExceptionModel exceptionModel = new ExceptionModel
                 {
                     Fecha = DateTime.Now.ToString(),
                     View = 3,
                     Mensaje = "ConfigViewModel -> SetExcepComand " + ez.Message
                 };
-                await App.DataManager.SaveExceptionAsync(ex2);
+                await App.DataManager.SaveExceptionAsync(exceptionModel);
             }
         }
 
@@ -448,18 +447,18 @@ namespace ComanderoMovil.ViewModels
             ToLogin();
         }
         /// <summary>
-        /// Configb is derived from ExceptionM so that configuration and exception-log mode are
-        /// never both shown.
+        /// ConfigMode is derived from ExceptionMode so that configuration and exception-log mode
+        /// are never both shown.
         /// </summary>
         void ToConfigMode(object sender)
         {
-            ExceptionM = false;
-            Configb = !ExceptionM;
+            ExceptionMode = false;
+            ConfigMode = !ExceptionMode;
         }
         void ToException(object sender)
         {
-            ExceptionM = true;
-            Configb = !ExceptionM;
+            ExceptionMode = true;
+            ConfigMode = !ExceptionMode;
             GetExceptions();
         }
 
@@ -467,7 +466,7 @@ namespace ComanderoMovil.ViewModels
         {
             // This call is outside the try, so a failure while loading the log is not shown or
             // logged by the catch below.
-            Exep = await App.DataManager.GetAllExceptionAsync();
+            Exceptions = await App.DataManager.GetAllExceptionAsync();
             try
             {
                 // Children and rows are both cleared so a rebuild after a delete leaves no stale
@@ -476,9 +475,9 @@ namespace ComanderoMovil.ViewModels
                 this.Conf.GridException.RowDefinitions.Clear();
 
                 // One row is added per exception. The count is doubled only to step by 2, so n
-                // exceptions give n rows, numbered 0 to n-1 by p below. With 3 entries, t is 6 and
+                // exceptions give n rows, numbered 0 to n-1 by row below. With 3 entries, t is 6 and
                 // the loop adds rows at i = 0, 2 and 4.
-                var t = Exep.Count;
+                var t = Exceptions.Count;
                 t = t * 2;
 
                 for (int i = 0; i < t; i += 2)
@@ -486,8 +485,8 @@ namespace ComanderoMovil.ViewModels
                     this.Conf.GridException.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
                 }
 
-                var p = 0;
-                foreach (ExceptionModel ex in Exep)
+                var row = 0;
+                foreach (ExceptionModel ex in Exceptions)
                 {
                     TapAnimationGrid child = new TapAnimationGrid
                     {
@@ -504,10 +503,10 @@ namespace ComanderoMovil.ViewModels
                     child.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
                     child.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
 
-                    Label l1 = new Label { Text = ex.Fecha ?? "", FontSize = 16, FontFamily = "{StaticResource Graphik-SemiBold}", HorizontalTextAlignment = TextAlignment.Start };
-                    child.Children.Add(l1, 0, 0);
+                    Label labelDate = new Label { Text = ex.Fecha ?? "", FontSize = 16, FontFamily = "{StaticResource Graphik-SemiBold}", HorizontalTextAlignment = TextAlignment.Start };
+                    child.Children.Add(labelDate, 0, 0);
 
-                    Label l2 = new Label { FontSize = 16, FontFamily = "{StaticResource Graphik-SemiBold}", HorizontalTextAlignment = TextAlignment.Center };
+                    Label labelView = new Label { FontSize = 16, FontFamily = "{StaticResource Graphik-SemiBold}", HorizontalTextAlignment = TextAlignment.Center };
 
                     // The numbers are the View codes used when errors are logged. This view logs
                     // with 3, shown here as "Config". Any other code leaves the second label
@@ -516,54 +515,54 @@ namespace ComanderoMovil.ViewModels
                     {
                         case 6:
                             {
-                                l2.Text = "App";
+                                labelView.Text = "App";
                                 break;
                             }
                         case 4:
                             {
-                                l2.Text = "CMMMenu";
+                                labelView.Text = "CMMMenu";
                                 break;
                             }
                         case 3:
                             {
-                                l2.Text = "Config";
+                                labelView.Text = "Config";
                                 break;
                             }
                         case 2:
                             {
-                                l2.Text = "Home";
+                                labelView.Text = "Home";
                                 break;
                             }
                         case 1:
                             {
-                                l2.Text = "LogIn";
+                                labelView.Text = "LogIn";
                                 break;
                             }
                         case 5:
                             {
-                                l2.Text = "PopUp";
+                                labelView.Text = "PopUp";
                                 break;
                             }
                         default:
                             break;
                     }
 
-                    child.Children.Add(l2, 1, 0);
+                    child.Children.Add(labelView, 1, 0);
 
-                    Conf.GridException.Children.Add(child, 0, p);
-                    p++;
+                    Conf.GridException.Children.Add(child, 0, row);
+                    row++;
                 }
             }
             catch (Exception ez)
             {
-                AlertHelper.DisplayAlert(3, "ConfigViewModel -> GetExceptions Ocurrió un error.");
-                ExceptionModel ex2 = new ExceptionModel
+                AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Error, "ConfigViewModel -> GetExceptions Ocurrió un error.");
+                ExceptionModel exceptionModel = new ExceptionModel
                 {
                     Fecha = DateTime.Now.ToString(),
                     View = 3,
                     Mensaje = "ConfigViewModel -> GetExceptions " + ez.Message
                 };
-                await App.DataManager.SaveExceptionAsync(ex2);
+                await App.DataManager.SaveExceptionAsync(exceptionModel);
             }
 
         }
@@ -576,7 +575,7 @@ namespace ComanderoMovil.ViewModels
             }
             catch (Exception ez)
             {
-                AlertHelper.DisplayAlert(3, "ConfigViewModel -> ToLogin Ocurrió un error.");
+                AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Error, "ConfigViewModel -> ToLogin Ocurrió un error.");
                 ExceptionModel ex = new ExceptionModel
                 {
                     Fecha = DateTime.Now.ToString(),
@@ -953,7 +952,7 @@ namespace ComanderoMovil.ViewModels
             }
             catch (Exception ez)
             {
-                AlertHelper.DisplayAlert(3, "ConfigViewModel -> readConfig Ocurrió un error.");
+                AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Error, "ConfigViewModel -> readConfig Ocurrió un error.");
                 ExceptionModel ex = new ExceptionModel
                 {
                     Fecha = DateTime.Now.ToString(),
@@ -977,28 +976,28 @@ namespace ComanderoMovil.ViewModels
             // is saved, not even the URL or server, and IsBusy is cleared at the end.
             if (BtnAlto < 20 || BtnAlto > 160)
             {
-                AlertHelper.DisplayAlert(2, "El Alto de Botón de Platillos tiene que estar en el rango de Min:20 Max:160");
+                AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Alert, "El Alto de Botón de Platillos tiene que estar en el rango de Min:20 Max:160");
             }
             else if (BtnAncho < 1 || BtnAncho > 9)
             {
-                AlertHelper.DisplayAlert(2, "El Ancho de Botón de Platillos tiene que estar en el rango de Min:1 Max:9");
+                AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Alert, "El Ancho de Botón de Platillos tiene que estar en el rango de Min:1 Max:9");
             }
             else if (BtnTamanoFuente < 10)
             {
                 // Font sizes have only a lower bound, so any larger value passes.
-                AlertHelper.DisplayAlert(2, string.Format("El Tamaño de Letra para el Botón de Platillos debe ser mínimo {0}", 10.ToString()));
+                AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Alert, string.Format("El Tamaño de Letra para el Botón de Platillos debe ser mínimo {0}", 10.ToString()));
             }
             else if (BtnAltoOrden < 50 || BtnAltoOrden > 240)
             {
-                AlertHelper.DisplayAlert(2, "El Alto de Botón de Órdenes tiene que estar en el rango de Min:50 Max:240");
+                AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Alert, "El Alto de Botón de Órdenes tiene que estar en el rango de Min:50 Max:240");
             }
             else if (BtnAnchoOrden < 1 || BtnAnchoOrden > 7)
             {
-                AlertHelper.DisplayAlert(2, "El Ancho de Botón de Órdenes tiene que estar en el rango de Min:1 Max:7");
+                AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Alert, "El Ancho de Botón de Órdenes tiene que estar en el rango de Min:1 Max:7");
             }
             else if (BtnTamanoFuenteOrden < 16)
             {
-                AlertHelper.DisplayAlert(2, string.Format("El Tamaño de Letra para el Botón de Órdenes debe ser mínimo {0}", 16.ToString()));
+                AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Alert, string.Format("El Tamaño de Letra para el Botón de Órdenes debe ser mínimo {0}", 16.ToString()));
             }
             else
             {
@@ -1109,22 +1108,22 @@ namespace ComanderoMovil.ViewModels
 
                         if (!response.IsSuccess)
                         {
-                            AlertHelper.DisplayAlert(5, response.Message);
+                            AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Mensaje, response.Message);
                         }
                     }
                     catch (Exception)
                     {
-                        AlertHelper.DisplayAlert(5, "No se pudo conectar a servidor");
+                        AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Mensaje, "No se pudo conectar a servidor");
                     }
 
                     // This shows even when the server update failed, because it means the local
                     // store was written.
-                    AlertHelper.DisplayAlert(4, "Se guardaron los datos correctamente.");
+                    AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Éxito, "Se guardaron los datos correctamente.");
                     this.ToLogin();
                 }
                 catch (Exception ez)
                 {
-                    AlertHelper.DisplayAlert(3, "ConfigViewModel -> BtnSave Ocurrió un error.");
+                    AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Error, "ConfigViewModel -> BtnSave Ocurrió un error.");
                     ExceptionModel ex = new ExceptionModel
                     {
                         Fecha = DateTime.Now.ToString(),
@@ -1155,7 +1154,7 @@ namespace ComanderoMovil.ViewModels
             }
             catch (Exception ez)
             {
-                AlertHelper.DisplayAlert(3, "ConfigViewModel -> Save Ocurrió un error.");
+                AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Error, "ConfigViewModel -> Save Ocurrió un error.");
                 ExceptionModel ex = new ExceptionModel
                 {
                     Fecha = DateTime.Now.ToString(),
@@ -1179,13 +1178,13 @@ namespace ComanderoMovil.ViewModels
                 // Save is awaited, so SyncCatal's own URL check reads the URL and Server just
                 // written.
                 await Save();
-                Configb = false;
-                Sync = !Configb;
+                ConfigMode = false;
+                Sync = !ConfigMode;
                 SyncCatal();
             }
             catch (Exception ez)
             {
-                AlertHelper.DisplayAlert(3, "ConfigViewModel -> BtnSincronizar Ocurrió un error.");
+                AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Error, "ConfigViewModel -> BtnSincronizar Ocurrió un error.");
                 ExceptionModel ex = new ExceptionModel
                 {
                     Fecha = DateTime.Now.ToString(),
@@ -1235,16 +1234,16 @@ namespace ComanderoMovil.ViewModels
                     // including the "192.168." fallback once it has been saved.
                     if (await App.DataManager.GetAllKeyConfigbyKeyAsync("URL") != null)
                     {
-                        MenuRepository m = new MenuRepository();
+                        MenuRepository menuRepository = new MenuRepository();
                         // The view model itself is passed to the repository, which may rely on it
                         // while the menu loads. The printer list is refreshed only after the menu
                         // call completes, so printers synced with it appear in the picker.
-                        await m.GetMenu(this, 0);
+                        await menuRepository.GetMenu(this, 0);
                         this.SetPrintersToPaidTicket();
                     }
                     else
                     {
-                        AlertHelper.DisplayAlert(5, "Se necesita agregar una dirección IP valida");
+                        AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Mensaje, "Se necesita agregar una dirección IP valida");
                     }
                 }
                 else
@@ -1254,7 +1253,7 @@ namespace ComanderoMovil.ViewModels
             }
             catch (Exception)
             {
-                AlertHelper.DisplayAlert(2, "Error en sincronizacion.");
+                AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Alert, "Error en sincronizacion.");
             }
         }
 
@@ -1264,8 +1263,8 @@ namespace ComanderoMovil.ViewModels
         /// </summary>
         public void ChangeMode()
         {
-            Configb = true;
-            Sync = !Configb;
+            ConfigMode = true;
+            Sync = !ConfigMode;
         }
     }
 }

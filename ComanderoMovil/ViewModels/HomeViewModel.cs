@@ -43,7 +43,7 @@ namespace ComanderoMovil.ViewModels
         bool chkFilterToGo;
         bool chkSortTimeUp;
         bool chkSortTimeDown;
-        bool chkSortOrderTypeUo;
+        bool chkSortOrderTypeUp;
         bool chkSortOrderTypeDown;
         int tableNumber;
         int chairNumber;
@@ -253,13 +253,13 @@ namespace ComanderoMovil.ViewModels
                 NotifyPropertyChanged(nameof(ChkSortTimeDown));
             }
         }
-        public bool ChkSortOrderTypeUo
+        public bool ChkSortOrderTypeUp
         {
-            get => chkSortOrderTypeUo;
+            get => chkSortOrderTypeUp;
             set
             {
-                chkSortOrderTypeUo = value;
-                NotifyPropertyChanged(nameof(ChkSortOrderTypeUo));
+                chkSortOrderTypeUp = value;
+                NotifyPropertyChanged(nameof(ChkSortOrderTypeUp));
             }
         }
         public bool ChkSortOrderTypeDown
@@ -372,14 +372,14 @@ namespace ComanderoMovil.ViewModels
 
                 //------------------ Creamos cliente para la peticion ------------------ 
                 HttpClient client = new HttpClient();
-                string url2 = await texts.GetURL((int)URLMethods.GetOpenOrders); //Obtener la url de la base de datos
+                string url = await texts.GetURL((int)URLMethods.GetOpenOrders); //Obtener la url de la base de datos
                 // The configured URL holds a {0} placeholder that receives the logged-in user's
                 // id.
-                url2 = string.Format(url2, App.User.Id.ToString());
+                url = string.Format(url, App.User.Id.ToString());
 
                 //------------------ Asignamos lo que reciba el servicio ------------------ 
                 Response response = Newtonsoft.Json.JsonConvert.DeserializeObject<Response>
-                    (await (await client.PostAsync(url2, null)).Content.ReadAsStringAsync());
+                    (await (await client.PostAsync(url, null)).Content.ReadAsStringAsync());
 
                 //------------------ Valida si el objeto tiene conexión con la peticion ------------------ response.IsSuccess
                 if (!response.IsSuccess)
@@ -438,15 +438,14 @@ namespace ComanderoMovil.ViewModels
                 //------------------ Creamos cliente para peticion ------------------ 
                 HttpClient client = new HttpClient();
 
-                string url3;
-                url3 = await texts.GetURL((int)URLMethods.GetOrderDetailFilteredByItemsPromotion);
+                string url = await texts.GetURL((int)URLMethods.GetOrderDetailFilteredByItemsPromotion);
                 // The operation date is sent as year-month-day without zero padding, so month 3
                 // becomes "3", not "03".
-                url3 = url3 + order.OrderNumber.ToString() + "&operationDate=" + order.OperationDate.Year.ToString() + "-" + order.OperationDate.Month.ToString() + "-" + order.OperationDate.Day.ToString();
+                url = url + order.OrderNumber.ToString() + "&operationDate=" + order.OperationDate.Year.ToString() + "-" + order.OperationDate.Month.ToString() + "-" + order.OperationDate.Day.ToString();
 
                 //------------------ Asignamos lo que reciba el servicio ------------------
                 Response response = Newtonsoft.Json.JsonConvert.DeserializeObject<Response>
-                    (await (await client.PostAsync(url3, null)).Content.ReadAsStringAsync());
+                    (await (await client.PostAsync(url, null)).Content.ReadAsStringAsync());
 
                 //------------------ Valida si el objeto tiene conexión con la petición ------------------ response.IsSuccess
                 if (!response.IsSuccess)
@@ -960,27 +959,27 @@ namespace ComanderoMovil.ViewModels
                 {
 
                     //--------------- Instanciamos el cliente -------------- 
-                    HttpClient client0 = new HttpClient();
+                    HttpClient clientReceipt = new HttpClient();
 
                     //------------ Asignamos la url del metodo -------------- 
-                    string url0 = await texts.GetURL((int)URLMethods.CheckReceiptIsUsed);
+                    string urlReceipt = await texts.GetURL((int)URLMethods.CheckReceiptIsUsed);
 
                     //--------------- Mandamos los datos necesarios para editar la orden -------------- 
                     var content = new System.Net.Http.StringContent
                         (Newtonsoft.Json.JsonConvert.SerializeObject(App.User.Id + "|" + order.OrderNumber + "|" + 1332 + "|" + App.Terminal), Encoding.UTF8, "application/json");
-                    var result0 = Newtonsoft.Json.JsonConvert.DeserializeObject<Response>
-                        (await (await client0.PostAsync(url0, content)).Content.ReadAsStringAsync());
+                    var resultReceipt = Newtonsoft.Json.JsonConvert.DeserializeObject<Response>
+                        (await (await clientReceipt.PostAsync(urlReceipt, content)).Content.ReadAsStringAsync());
 
                     //--------------- Validamos si el metodo nos retorna algun tipo de error -------------- 
-                    if (!result0.IsSuccess)
+                    if (!resultReceipt.IsSuccess)
                     {
-                        AlertHelper.DisplayAlert((int)ModalType.Popup, result0.Message);
+                        AlertHelper.DisplayAlert((int)ModalType.Popup, resultReceipt.Message);
                         IsBusy = false;
                         return;
                     }
 
                     //--------------- Validamos si el metodo retorna un error con los datos -------------- 
-                    string messageResponse = result0.Result.ToString();
+                    string messageResponse = resultReceipt.Result.ToString();
                     if (!string.IsNullOrEmpty(messageResponse))
                     {
                         ItemText message = App.Texts.Texts.Where(c => c.Name.ToLower() == messageResponse.ToLower()).FirstOrDefault();
@@ -997,25 +996,25 @@ namespace ComanderoMovil.ViewModels
                     }
 
                     //-------------- Instanciamos el cliente para revisar si la terminal de la orden no cambio -------------- 
-                    HttpClient qclient = new HttpClient();
+                    HttpClient clientTerminal = new HttpClient();
 
                     //-------------- Obtenemos la url ------------- 
-                    string url1 = await texts.GetURL((int)URLMethods.GetOrderTerminal) + order.OrderNumber + "&operationDate=" + order.OperationDate.Year + "-" + order.OperationDate.Month + "-" + order.OperationDate.Day;
+                    string urlTerminal = await texts.GetURL((int)URLMethods.GetOrderTerminal) + order.OrderNumber + "&operationDate=" + order.OperationDate.Year + "-" + order.OperationDate.Month + "-" + order.OperationDate.Day;
 
                     //--------------- Asignamos el result -------------- 
-                    Response result1 = Newtonsoft.Json.JsonConvert.DeserializeObject<Response>
-                        (await (await qclient.PostAsync(url1, null)).Content.ReadAsStringAsync());
+                    Response resultTerminal = Newtonsoft.Json.JsonConvert.DeserializeObject<Response>
+                        (await (await clientTerminal.PostAsync(urlTerminal, null)).Content.ReadAsStringAsync());
 
                     //--------------- Validamos que pueda comunicarse con el metodo anterior -------------- 
-                    if (!result1.IsSuccess)
+                    if (!resultTerminal.IsSuccess)
                     {
-                        AlertHelper.DisplayAlert((int)ModalType.Popup, result1.Message);
+                        AlertHelper.DisplayAlert((int)ModalType.Popup, resultTerminal.Message);
                         IsBusy = false;
                         return;
                     }
 
                     //--------------- Mostramos la terminal que retorna el metodo -------------- 
-                    terminal = Newtonsoft.Json.JsonConvert.DeserializeObject<int>(result1.Result.ToString());
+                    terminal = Newtonsoft.Json.JsonConvert.DeserializeObject<int>(resultTerminal.Result.ToString());
 
                     //--------------- Validamos que la terminal sea 0 o igual a la terminal de la aplicación -------------- 
                     if (terminal == 0 || terminal == App.Terminal)
@@ -1046,17 +1045,15 @@ namespace ComanderoMovil.ViewModels
                         if (!hasSale)
                         {
                             //--------------- Obtenemos los detalles de la orden -------------- 
-                            OrderModel orderq = new OrderModel();
-                            // orderq is the same object as the cached list entry, not a copy.
-                            // Setting Dishes here changes the order held in Orders.
-                            orderq = order;
-                            orderq.Dishes = new List<DishOrderModel>();
-                            orderq.Dishes = await GetOrderDetail(order);
+                            // order is the cached list entry, not a copy: setting Dishes here
+                            // changes the order held in Orders.
+                            order.Dishes = new List<DishOrderModel>();
+                            order.Dishes = await GetOrderDetail(order);
 
 
 
                             //--------------- Validamos si existen articulos en la orden -------------- 
-                            if (orderq.Dishes == null || orderq.Dishes.Count == 0)
+                            if (order.Dishes == null || order.Dishes.Count == 0)
                             {
                                 AlertHelper.DisplayAlert((int)ModalType.Popup, "Ocurrió un problema con la orden. Favor de abrirla en Fendanex");
 
@@ -1090,7 +1087,7 @@ namespace ComanderoMovil.ViewModels
                                     IsBusy = false;
                                     // IsBusy is cleared before the push so the spinner is not
                                     // shown over the menu view.
-                                    await Navigation.PushAsync(new CmmMenuView(orderq));
+                                    await Navigation.PushAsync(new CmmMenuView(order));
                                 }
                                 IsBusy = false;
                             }
@@ -1324,7 +1321,7 @@ namespace ComanderoMovil.ViewModels
                         {
 
                             orderRow++;
-                            Label labelCustomerNameR = new Label
+                            Label labelTableCustomerName = new Label
                             {
                                 Text = "Nombre: " + item.CustomerName,
                                 FontSize = sizeFontLabel,
@@ -1334,13 +1331,13 @@ namespace ComanderoMovil.ViewModels
                                 LineBreakMode = LineBreakMode.TailTruncation,
                                 Padding = new Thickness(2, 0, 2, 0)
                             };
-                            orderGrid.Children.Add(labelCustomerNameR, 0, orderRow);
+                            orderGrid.Children.Add(labelTableCustomerName, 0, orderRow);
                         }
 
                     }
                     else
                     {
-                        Label labelCustomerName2R = new Label
+                        Label labelCustomerName = new Label
                         {
                             Text = "Cliente: " + item.CustomerName,
                             FontSize = sizeFontLabel,
@@ -1351,7 +1348,7 @@ namespace ComanderoMovil.ViewModels
                             Padding = new Thickness(2, 0, 2, 0)
                         };
 
-                        orderGrid.Children.Add(labelCustomerName2R, 0, orderRow);
+                        orderGrid.Children.Add(labelCustomerName, 0, orderRow);
                     }
 
                     orderRow++;
@@ -1439,10 +1436,10 @@ namespace ComanderoMovil.ViewModels
             try
             {
                 //------------------ Creamos cliente para la peticion ------------------ 
-                HttpClient client0 = new HttpClient();
+                HttpClient client = new HttpClient();
 
                 //------------------ Asignamos la url para hacer la peticion ------------------ 
-                string url0 = await App.Texts.GetURL((int)URLMethods.CheckPermisionForCreateOrder);
+                string url = await App.Texts.GetURL((int)URLMethods.CheckPermisionForCreateOrder);
 
                 //------------------ Mandamos el usuario ------------------ 
                 var content = new System.Net.Http.StringContent
@@ -1450,18 +1447,18 @@ namespace ComanderoMovil.ViewModels
 
 
                 //------------------ Asignamos el resultado de la peticion ------------------ 
-                Response result0 = Newtonsoft.Json.JsonConvert.DeserializeObject<Response>
-                    (await (await client0.PostAsync(url0, content)).Content.ReadAsStringAsync());
+                Response result = Newtonsoft.Json.JsonConvert.DeserializeObject<Response>
+                    (await (await client.PostAsync(url, content)).Content.ReadAsStringAsync());
 
                 //------------------ Validamos que el objeto tenga una conexion exitosa con el metodo ------------------ 
-                if (!result0.IsSuccess)
+                if (!result.IsSuccess)
                 {
-                    AlertHelper.DisplayAlert((int)ModalType.Popup, result0.Message);
+                    AlertHelper.DisplayAlert((int)ModalType.Popup, result.Message);
                 }
                 else
                 {
                     //------------------ Si tiene permiso mostramos u ocultamos la captura, si no mostramos un mensaje ------------------ 
-                    if (Convert.ToBoolean(result0.Result.ToString()))
+                    if (Convert.ToBoolean(result.Result.ToString()))
                     {
                         if (!Mostrando)
                         {
@@ -1548,28 +1545,28 @@ namespace ComanderoMovil.ViewModels
             try
             {
                 //------------------ Creamos cliente para la peticion ------------------ 
-                HttpClient client0 = new HttpClient();
+                HttpClient client = new HttpClient();
 
                 //------------------ Asignamos la url para hacer la peticion ------------------ 
-                string url0 = await App.Texts.GetURL((int)URLMethods.CheckPermisionForCreateOrderToGo);
+                string url = await App.Texts.GetURL((int)URLMethods.CheckPermisionForCreateOrderToGo);
 
                 //------------------ Mandamos el usuario ------------------ 
                 var content = new System.Net.Http.StringContent
                     (Newtonsoft.Json.JsonConvert.SerializeObject(App.User.Id.ToString()), Encoding.UTF8, "application/json");
 
                 //------------------ Asignamos el resultado de la peticion ------------------ 
-                Response result0 = Newtonsoft.Json.JsonConvert.DeserializeObject<Response>
-                    (await (await client0.PostAsync(url0, content)).Content.ReadAsStringAsync());
+                Response result = Newtonsoft.Json.JsonConvert.DeserializeObject<Response>
+                    (await (await client.PostAsync(url, content)).Content.ReadAsStringAsync());
 
                 //------------------ Validamos que el objeto tenga una conexion exitosa con el metodo ------------------ 
-                if (!result0.IsSuccess)
+                if (!result.IsSuccess)
                 {
-                    AlertHelper.DisplayAlert((int)ModalType.Popup, result0.Message);
+                    AlertHelper.DisplayAlert((int)ModalType.Popup, result.Message);
                 }
                 else
                 {
                     //------------------ Si tiene permiso mostramos u ocultamos la captura, si no mostramos un mensaje ------------------ 
-                    if (Convert.ToBoolean(result0.Result.ToString()))
+                    if (Convert.ToBoolean(result.Result.ToString()))
                     {
                         if (!Mostrando)
                         {
@@ -1707,7 +1704,7 @@ namespace ComanderoMovil.ViewModels
                 {
                     return order.OrderByDescending(x => x.OpenedDate.Hour).ThenByDescending(x => x.OpenedDate.Minute).ToList();
                 }
-                else if (ChkSortOrderTypeUo)
+                else if (ChkSortOrderTypeUp)
                 {
                     return order.OrderBy(x => x.OrderTypeId).ToList();
                 }

@@ -111,7 +111,7 @@ namespace ComanderoMovil.ViewModels
             else
             {
                 this.deviceName = "";
-                AlertHelper.DisplayAlert(5, "Asigne el nombre del dispositivo");
+                AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Mensaje, "Asigne el nombre del dispositivo");
             }
         }
 
@@ -141,8 +141,7 @@ namespace ComanderoMovil.ViewModels
                 }
                 //Debido a que se actualizar los datos de forma automatica, hay que verificar que la impresora seleccionada 
                 //para imprimir la impresion de pagos continue estando disponible.
-                var configDb = await App.DataManager.GetAllKeyConfigbyKeyAsync("PrinterForPaidReceipt");
-                var confPrinterForPaidReceipt = configDb;
+                var confPrinterForPaidReceipt = await App.DataManager.GetAllKeyConfigbyKeyAsync("PrinterForPaidReceipt");
                 if (confPrinterForPaidReceipt != null)
                 {
                     // An empty stored name means no receipt printer is chosen, so there is nothing
@@ -186,22 +185,22 @@ namespace ComanderoMovil.ViewModels
                 // which skips all settings below and shows the generic connection alert.
                 await SyncPrinters();
 
-                var client1 = new HttpClient();
+                var clientInitConfig = new HttpClient();
                 var urlInitConfig = await texts.GetURL(14);
                 // The device name is sent as a JSON string body. The server identifies the
                 // terminal by it, which is why CargaNombre only starts the sync once a name is
                 // stored.
-                var json1 = new StringContent(JsonConvert.SerializeObject(this.deviceName), Encoding.UTF8, "application/json");
+                var jsonInitConfig = new StringContent(JsonConvert.SerializeObject(this.deviceName), Encoding.UTF8, "application/json");
 
-                var response1 = JsonConvert.DeserializeObject<Response>(await (await client1.PostAsync(urlInitConfig, json1)).Content.ReadAsStringAsync());
+                var responseInitConfig = JsonConvert.DeserializeObject<Response>(await (await clientInitConfig.PostAsync(urlInitConfig, jsonInitConfig)).Content.ReadAsStringAsync());
                 // On a server refusal, the message is shown and no setting or catalog is touched.
                 // IsBusy is still cleared by the finally block.
-                if (!response1.IsSuccess)
+                if (!responseInitConfig.IsSuccess)
                 {
-                    AlertHelper.DisplayAlert(5, response1.Message);
+                    AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Mensaje, responseInitConfig.Message);
                     return;
                 }
-                var configInit = JsonConvert.DeserializeObject<ConfigInit>(response1.Result.ToString());
+                var configInit = JsonConvert.DeserializeObject<ConfigInit>(responseInitConfig.Result.ToString());
                 // Terminal and its system settings are kept in memory on App as well as partly
                 // persisted below. Other screens may read either copy.
                 App.Terminal = configInit.Terminal;
@@ -434,12 +433,12 @@ namespace ComanderoMovil.ViewModels
                     }
                     else
                     {
-                        conf.Value = (10).ToString();
+                        conf.Value = "10";
                     }
                 }
                 else
                 {
-                    conf.Value = (10).ToString();
+                    conf.Value = "10";
                 }
                 await App.DataManager.SaveConfigAsync(conf);
 
@@ -455,12 +454,12 @@ namespace ComanderoMovil.ViewModels
                     }
                     else
                     {
-                        conf.Value = (16).ToString();
+                        conf.Value = "16";
                     }
                 }
                 else
                 {
-                    conf.Value = (16).ToString();
+                    conf.Value = "16";
                 }
                 await App.DataManager.SaveConfigAsync(conf);
 
@@ -478,18 +477,18 @@ namespace ComanderoMovil.ViewModels
                 }
                 //Tipo de grupo
 
-                var s2 = sync.Where(x => x.Catalog == "TipoGrupo").FirstOrDefault();
-                var k2 = syncServer.Where(x => x.Catalog == "TipoGrupo").FirstOrDefault();
+                var localCatalog = sync.Where(x => x.Catalog == "TipoGrupo").FirstOrDefault();
+                var serverCatalog = syncServer.Where(x => x.Catalog == "TipoGrupo").FirstOrDefault();
                 // A catalog absent from the server's list is skipped, even if the device still
                 // holds it.
-                if (k2 != null)
+                if (serverCatalog != null)
                 {
-                    if (s2 != null)
+                    if (localCatalog != null)
                     {
                         // For these first three catalogs, a change in either LastCatalog or the
                         // row count asks for a refresh. A catalog known to the server but absent
                         // on the device also asks for one.
-                        if (k2.LastCatalog != s2.LastCatalog || k2.Rows != s2.Rows)
+                        if (serverCatalog.LastCatalog != localCatalog.LastCatalog || serverCatalog.Rows != localCatalog.Rows)
                         {
                             Actualizar = true;
                         }
@@ -503,13 +502,13 @@ namespace ComanderoMovil.ViewModels
 
                 //Grupo
 
-                s2 = sync.Where(x => x.Catalog == "Grupo").FirstOrDefault();
-                k2 = syncServer.Where(x => x.Catalog == "Grupo").FirstOrDefault();
-                if (k2 != null)
+                localCatalog = sync.Where(x => x.Catalog == "Grupo").FirstOrDefault();
+                serverCatalog = syncServer.Where(x => x.Catalog == "Grupo").FirstOrDefault();
+                if (serverCatalog != null)
                 {
-                    if (s2 != null)
+                    if (localCatalog != null)
                     {
-                        if (k2.LastCatalog != s2.LastCatalog || k2.Rows != s2.Rows)
+                        if (serverCatalog.LastCatalog != localCatalog.LastCatalog || serverCatalog.Rows != localCatalog.Rows)
                         {
                             Actualizar = true;
                         }
@@ -524,13 +523,13 @@ namespace ComanderoMovil.ViewModels
 
                 //Platillo
 
-                s2 = sync.Where(x => x.Catalog == "Platillo").FirstOrDefault();
-                k2 = syncServer.Where(x => x.Catalog == "Platillo").FirstOrDefault();
-                if (k2 != null)
+                localCatalog = sync.Where(x => x.Catalog == "Platillo").FirstOrDefault();
+                serverCatalog = syncServer.Where(x => x.Catalog == "Platillo").FirstOrDefault();
+                if (serverCatalog != null)
                 {
-                    if (s2 != null)
+                    if (localCatalog != null)
                     {
-                        if (k2.LastCatalog != s2.LastCatalog || k2.Rows != s2.Rows)
+                        if (serverCatalog.LastCatalog != localCatalog.LastCatalog || serverCatalog.Rows != localCatalog.Rows)
                         {
                             Actualizar = true;
                         }
@@ -544,15 +543,15 @@ namespace ComanderoMovil.ViewModels
 
                 //ModificadorPlatillo
 
-                s2 = sync.Where(x => x.Catalog == "ModificadorPlatillo").FirstOrDefault();
-                k2 = syncServer.Where(x => x.Catalog == "ModificadorPlatillo").FirstOrDefault();
-                if (k2 != null)
+                localCatalog = sync.Where(x => x.Catalog == "ModificadorPlatillo").FirstOrDefault();
+                serverCatalog = syncServer.Where(x => x.Catalog == "ModificadorPlatillo").FirstOrDefault();
+                if (serverCatalog != null)
                 {
-                    if (s2 != null)
+                    if (localCatalog != null)
                     {
                         // From here on only LastCatalog is compared, so a row-count change alone
                         // does not ask for a refresh of this catalog or the ones after it.
-                        if (k2.LastCatalog != s2.LastCatalog)
+                        if (serverCatalog.LastCatalog != localCatalog.LastCatalog)
                         {
                             Actualizar = true;
                         }
@@ -565,13 +564,13 @@ namespace ComanderoMovil.ViewModels
 
                 //ModificadorRequerido
 
-                s2 = sync.Where(x => x.Catalog == "ModificadorRequerido").FirstOrDefault();
-                k2 = syncServer.Where(x => x.Catalog == "ModificadorRequerido").FirstOrDefault();
-                if (k2 != null)
+                localCatalog = sync.Where(x => x.Catalog == "ModificadorRequerido").FirstOrDefault();
+                serverCatalog = syncServer.Where(x => x.Catalog == "ModificadorRequerido").FirstOrDefault();
+                if (serverCatalog != null)
                 {
-                    if (s2 != null)
+                    if (localCatalog != null)
                     {
-                        if (k2.LastCatalog != s2.LastCatalog)
+                        if (serverCatalog.LastCatalog != localCatalog.LastCatalog)
                         {
                             Actualizar = true;
                         }
@@ -584,13 +583,13 @@ namespace ComanderoMovil.ViewModels
 
                 //GrupoTamano
 
-                s2 = sync.Where(x => x.Catalog == "GrupoTamano").FirstOrDefault();
-                k2 = syncServer.Where(x => x.Catalog == "GrupoTamano").FirstOrDefault();
-                if (k2 != null)
+                localCatalog = sync.Where(x => x.Catalog == "GrupoTamano").FirstOrDefault();
+                serverCatalog = syncServer.Where(x => x.Catalog == "GrupoTamano").FirstOrDefault();
+                if (serverCatalog != null)
                 {
-                    if (s2 != null)
+                    if (localCatalog != null)
                     {
-                        if (k2.LastCatalog != s2.LastCatalog)
+                        if (serverCatalog.LastCatalog != localCatalog.LastCatalog)
                         {
                             Actualizar = true;
                         }
@@ -603,13 +602,13 @@ namespace ComanderoMovil.ViewModels
 
                 //Tamaños
 
-                s2 = sync.Where(x => x.Catalog == "Tamanos").FirstOrDefault();
-                k2 = syncServer.Where(x => x.Catalog == "Tamanos").FirstOrDefault();
-                if (k2 != null)
+                localCatalog = sync.Where(x => x.Catalog == "Tamanos").FirstOrDefault();
+                serverCatalog = syncServer.Where(x => x.Catalog == "Tamanos").FirstOrDefault();
+                if (serverCatalog != null)
                 {
-                    if (s2 != null)
+                    if (localCatalog != null)
                     {
-                        if (k2.LastCatalog != s2.LastCatalog)
+                        if (serverCatalog.LastCatalog != localCatalog.LastCatalog)
                         {
                             Actualizar = true;
                         }
@@ -622,13 +621,13 @@ namespace ComanderoMovil.ViewModels
 
                 //DetalleHorarioDePlatillo
 
-                s2 = sync.Where(x => x.Catalog == "DetalleHorarioDePlatillo").FirstOrDefault();
-                k2 = syncServer.Where(x => x.Catalog == "DetalleHorarioDePlatillo").FirstOrDefault();
-                if (k2 != null)
+                localCatalog = sync.Where(x => x.Catalog == "DetalleHorarioDePlatillo").FirstOrDefault();
+                serverCatalog = syncServer.Where(x => x.Catalog == "DetalleHorarioDePlatillo").FirstOrDefault();
+                if (serverCatalog != null)
                 {
-                    if (s2 != null)
+                    if (localCatalog != null)
                     {
-                        if (k2.LastCatalog != s2.LastCatalog)
+                        if (serverCatalog.LastCatalog != localCatalog.LastCatalog)
                         {
                             Actualizar = true;
                         }
@@ -641,13 +640,13 @@ namespace ComanderoMovil.ViewModels
 
                 //PrecioTipoOrden
 
-                s2 = sync.Where(x => x.Catalog == "PrecioTipoOrden").FirstOrDefault();
-                k2 = syncServer.Where(x => x.Catalog == "PrecioTipoOrden").FirstOrDefault();
-                if (k2 != null)
+                localCatalog = sync.Where(x => x.Catalog == "PrecioTipoOrden").FirstOrDefault();
+                serverCatalog = syncServer.Where(x => x.Catalog == "PrecioTipoOrden").FirstOrDefault();
+                if (serverCatalog != null)
                 {
-                    if (s2 != null)
+                    if (localCatalog != null)
                     {
-                        if (k2.LastCatalog != s2.LastCatalog)
+                        if (serverCatalog.LastCatalog != localCatalog.LastCatalog)
                         {
                             Actualizar = true;
                         }
@@ -660,24 +659,24 @@ namespace ComanderoMovil.ViewModels
 
                 //Evento
 
-                var s3 = sync.Where(x => x.Catalog == "Evento").FirstOrDefault();
-                var k3 = syncServer.Where(x => x.Catalog == "Evento").FirstOrDefault();
+                var localEvent = sync.Where(x => x.Catalog == "Evento").FirstOrDefault();
+                var serverEvent = syncServer.Where(x => x.Catalog == "Evento").FirstOrDefault();
 
-                var s4 = sync.Where(x => x.Catalog == "ListaPrecios").FirstOrDefault();
-                var k4 = syncServer.Where(x => x.Catalog == "ListaPrecios").FirstOrDefault();
+                var localPriceList = sync.Where(x => x.Catalog == "ListaPrecios").FirstOrDefault();
+                var serverPriceList = syncServer.Where(x => x.Catalog == "ListaPrecios").FirstOrDefault();
 
-                var s5 = sync.Where(x => x.Catalog == "ListaPreciosDetalle").FirstOrDefault();
-                var k5 = syncServer.Where(x => x.Catalog == "ListaPreciosDetalle").FirstOrDefault();
+                var localPriceListDetail = sync.Where(x => x.Catalog == "ListaPreciosDetalle").FirstOrDefault();
+                var serverPriceListDetail = syncServer.Where(x => x.Catalog == "ListaPreciosDetalle").FirstOrDefault();
 
-                if (k3 != null || k4 != null || k5 != null)
+                if (serverEvent != null || serverPriceList != null || serverPriceListDetail != null)
                 {
-                    if (s3 != null || s4 != null || s5 != null)
+                    if (localEvent != null || localPriceList != null || localPriceListDetail != null)
                     {
                         // The three price-related catalogs are judged as one group: any one
                         // present on the server triggers the check, and a LastCatalog mismatch in
                         // any of them (null counting as a value, so a catalog on one side only
                         // also differs) asks for a refresh. Row counts are not compared here.
-                        if (k3?.LastCatalog != s3?.LastCatalog || k4?.LastCatalog != s4?.LastCatalog || k5?.LastCatalog != s5?.LastCatalog)
+                        if (serverEvent?.LastCatalog != localEvent?.LastCatalog || serverPriceList?.LastCatalog != localPriceList?.LastCatalog || serverPriceListDetail?.LastCatalog != localPriceListDetail?.LastCatalog)
                         {
                             Actualizar = true;
                         }
@@ -693,7 +692,7 @@ namespace ComanderoMovil.ViewModels
                 // path in ToConfigView, which passes true.
                 if (Actualizar)
                 {
-                    await AlertHelper.DisplayAlertAsync(1, "Su administrador ha realizado cambios en el menú por lo que es necesario actualizar su catálogo. Este proceso puede tardar unos minutos.");
+                    await AlertHelper.DisplayAlertAsync((int)AlertHelper.AlertType.Aviso, "Su administrador ha realizado cambios en el menú por lo que es necesario actualizar su catálogo. Este proceso puede tardar unos minutos.");
                     await Navigation.PushAsync(new Config(false));
                 }
 
@@ -701,7 +700,7 @@ namespace ComanderoMovil.ViewModels
             }
             catch (Exception ex)
             {
-                AlertHelper.DisplayAlert(5, "No se pudo conectar a servidor");
+                AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Mensaje, "No se pudo conectar a servidor");
             }
             finally
             {
@@ -722,20 +721,20 @@ namespace ComanderoMovil.ViewModels
 
             try
             {
-                var client1 = new HttpClient();
+                var clientInitConfig = new HttpClient();
                 // The terminal settings are fetched again at login, so the version check and
                 // App.Terminal reflect the server at the moment of login, not at screen load.
                 var urlInitConfig = await texts.GetURL(14);
-                var json1 = new StringContent(JsonConvert.SerializeObject(this.deviceName), Encoding.UTF8, "application/json");
+                var jsonInitConfig = new StringContent(JsonConvert.SerializeObject(this.deviceName), Encoding.UTF8, "application/json");
 
-                var response1 = JsonConvert.DeserializeObject<Response>(await (await client1.PostAsync(urlInitConfig, json1)).Content.ReadAsStringAsync());
-                if (!response1.IsSuccess)
+                var responseInitConfig = JsonConvert.DeserializeObject<Response>(await (await clientInitConfig.PostAsync(urlInitConfig, jsonInitConfig)).Content.ReadAsStringAsync());
+                if (!responseInitConfig.IsSuccess)
                 {
-                    AlertHelper.DisplayAlert(5, response1.Message);
+                    AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Mensaje, responseInitConfig.Message);
                     this.IsBusy = false;
                     return;
                 }
-                var configInit = JsonConvert.DeserializeObject<ConfigInit>(response1.Result.ToString());
+                var configInit = JsonConvert.DeserializeObject<ConfigInit>(responseInitConfig.Result.ToString());
                 App.Terminal = configInit.Terminal;
                 App.ListConfigSystemByTerminal = configInit.ListConfigSystem;
                 // Only the first dot-separated component of each version is compared. For example,
@@ -745,14 +744,14 @@ namespace ComanderoMovil.ViewModels
                 var InternVersion = App.InternVersion.ToString().Split('.');
                 if (Int32.Parse(InternVersion[0]) > Int32.Parse(VersionAct[0]))
                 {
-                    AlertHelper.DisplayAlert(3, "Web Api desactualizado");
+                    AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Error, "Web Api desactualizado");
                     return;
                 }
                 else
                 {
                     if (Int32.Parse(InternVersion[0]) < Int32.Parse(VersionAct[0]))
                     {
-                        AlertHelper.DisplayAlert(3, "Actualizar aplicación ComanderoMovil");
+                        AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Error, "Actualizar aplicación ComanderoMovil");
                         return;
                     }
                     else
@@ -764,7 +763,7 @@ namespace ComanderoMovil.ViewModels
                             // The message text is looked up by name in the loaded texts. Find
                             // returns null when the name is missing, which throws and falls into
                             // the catch.
-                            AlertHelper.DisplayAlert(5, texts.Texts.Find(x => x.Name == "MsgNoUserEr").Text);
+                            AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Mensaje, texts.Texts.Find(x => x.Name == "MsgNoUserEr").Text);
                             return;
                         }
                         this.IsBusy = true;
@@ -779,7 +778,7 @@ namespace ComanderoMovil.ViewModels
                         var response = JsonConvert.DeserializeObject<Response>(await (await client.PostAsync(url, json)).Content.ReadAsStringAsync());
                         if (!response.IsSuccess)
                         {
-                            AlertHelper.DisplayAlert(5, response.Message);
+                            AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Mensaje, response.Message);
                             // After a failed login, the password is cleared so the waiter retypes
                             // it.
                             Password = "";
@@ -800,7 +799,7 @@ namespace ComanderoMovil.ViewModels
             }
             catch (Exception ex)
             {
-                AlertHelper.DisplayAlert(5, "No se pudo conectar a servidor");
+                AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Mensaje, "No se pudo conectar a servidor");
             }
             this.IsBusy = false;
         }
@@ -819,7 +818,7 @@ namespace ComanderoMovil.ViewModels
             }
             catch (Exception ex)
             {
-                AlertHelper.DisplayAlert(3, "LoginViewModel -> ToHome Ocurrió un error.");
+                AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Error, "LoginViewModel -> ToHome Ocurrió un error.");
                 ExceptionModel exception = new ExceptionModel();
                 // The date is stored as text in the device's current culture format.
                 exception.Fecha = DateTime.Now.ToString();
@@ -844,7 +843,7 @@ namespace ComanderoMovil.ViewModels
             }
             catch (Exception ex)
             {
-                AlertHelper.DisplayAlert(3, "LoginViewModel -> ToConfigViewOcurrió un error.");
+                AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Error, "LoginViewModel -> ToConfigViewOcurrió un error.");
                 ExceptionModel exception = new ExceptionModel();
                 exception.Fecha = DateTime.Now.ToString();
                 exception.View = 1;

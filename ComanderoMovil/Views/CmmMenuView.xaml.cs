@@ -204,8 +204,8 @@ namespace ComanderoMovil.Views
             var frame = sender as Frame;
             // The frame's first gesture recognizer must be a TapGestureRecognizer carrying the
             // dish id as an int.
-            var parame = frame.GestureRecognizers[0] as TapGestureRecognizer;
-            var param = parame.CommandParameter;
+            var tapGesture = frame.GestureRecognizers[0] as TapGestureRecognizer;
+            var param = tapGesture.CommandParameter;
             viewModel.SelectedDishID((int)param);
         }
 

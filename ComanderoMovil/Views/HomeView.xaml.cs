@@ -23,7 +23,7 @@ namespace ComanderoMovil.Views
             // exclusive.
             ListChkSort.Add(ChkSortTimeUp);
             ListChkSort.Add(ChkSortTimeDown);
-            ListChkSort.Add(ChkSortOrderTypeUo);
+            ListChkSort.Add(ChkSortOrderTypeUp);
             ListChkSort.Add(ChkSortOrderTypeDown);
             // Textos
             Models.TextResource text = App.Texts;
@@ -40,7 +40,7 @@ namespace ComanderoMovil.Views
             LblSortTitle.Text = text.Texts.Find(x => x.Name == "LblSortTitle").Text;
             ChkSortTimeUp.Text = text.Texts.Find(x => x.Name == "ChkSortTimeUp").Text;
             ChkSortTimeDown.Text = text.Texts.Find(x => x.Name == "ChkSortTimeDown").Text;
-            ChkSortOrderTypeUo.Text = text.Texts.Find(x => x.Name == "ChkSortOrderTypeUo").Text;
+            ChkSortOrderTypeUp.Text = text.Texts.Find(x => x.Name == "ChkSortOrderTypeUp").Text;
             ChkSortOrderTypeDown.Text = text.Texts.Find(x => x.Name == "ChkSortOrderTypeDown").Text;
             BtnSortAcept.Text = text.Texts.Find(x => x.Name == "BtnSortAcept").Text;
             LblNewTable.Text = text.Texts.Find(x => x.Name == "LblNewTable").Text;
