@@ -17,9 +17,8 @@ namespace ComanderoMovil.Helpers
 
                 return JsonConvert.DeserializeObject<T>(json);
             }
-            catch(Exception ex)
+            catch (Exception)
             {
-                _ = ex.Message;
                 return default;
             }
         }

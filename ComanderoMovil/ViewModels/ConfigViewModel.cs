@@ -688,11 +688,11 @@ namespace ComanderoMovil.ViewModels
                 var confBtnTamanoFuenteOrden = await App.DataManager.GetAllKeyConfigbyKeyAsync("BtnTamanoFuenteOrden");
 
 
-                var Name = await App.DataManager.GetAllKeyConfigbyKeyAsync("Name");
+                var confName = await App.DataManager.GetAllKeyConfigbyKeyAsync("Name");
 
-                if (Name != null)
+                if (confName != null)
                 {
-                    DeviceName = Name.Value;
+                    DeviceName = confName.Value;
                 }
                 else
                 {
@@ -914,13 +914,13 @@ namespace ComanderoMovil.ViewModels
                 }
                 // The font thresholds use ">" against the fallback itself, so a stored 10 and a
                 // stored 9 both end up as 10, and only 11 or more is taken as stored.
-                if (confBtnTamanoFuente != null && int.Parse(confBtnTamanoFuente.Value) > 10)
+                if (confBtnTamanoFuente != null && int.Parse(confBtnTamanoFuente.Value) > App.TAMANO_LETRA_BOTON_MENU)
                 {
                     BtnTamanoFuente = int.Parse(confBtnTamanoFuente.Value);
                 }
                 else
                 {
-                    BtnTamanoFuente = 10;
+                    BtnTamanoFuente = App.TAMANO_LETRA_BOTON_MENU;
                 }
 
                 if (confBtnAltoOrden != null && int.Parse(confBtnAltoOrden.Value) > 0)
@@ -941,13 +941,13 @@ namespace ComanderoMovil.ViewModels
                 }
                 // Same rule as the dish-button font, with 16 as both the threshold and the
                 // fallback.
-                if (confBtnTamanoFuenteOrden != null && int.Parse(confBtnTamanoFuenteOrden.Value) > 16)
+                if (confBtnTamanoFuenteOrden != null && int.Parse(confBtnTamanoFuenteOrden.Value) > App.TAMANO_LETRA_BOTON_ORDEN)
                 {
                     BtnTamanoFuenteOrden = int.Parse(confBtnTamanoFuenteOrden.Value);
                 }
                 else
                 {
-                    BtnTamanoFuenteOrden = 16;
+                    BtnTamanoFuenteOrden = App.TAMANO_LETRA_BOTON_ORDEN;
                 }
             }
             catch (Exception ez)
@@ -982,10 +982,10 @@ namespace ComanderoMovil.ViewModels
             {
                 AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Alert, "El Ancho de Botón de Platillos tiene que estar en el rango de Min:1 Max:9");
             }
-            else if (BtnTamanoFuente < 10)
+            else if (BtnTamanoFuente < App.TAMANO_LETRA_BOTON_MENU)
             {
                 // Font sizes have only a lower bound, so any larger value passes.
-                AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Alert, string.Format("El Tamaño de Letra para el Botón de Platillos debe ser mínimo {0}", 10.ToString()));
+                AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Alert, string.Format("El Tamaño de Letra para el Botón de Platillos debe ser mínimo {0}", App.TAMANO_LETRA_BOTON_MENU.ToString()));
             }
             else if (BtnAltoOrden < 50 || BtnAltoOrden > 240)
             {
@@ -995,9 +995,9 @@ namespace ComanderoMovil.ViewModels
             {
                 AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Alert, "El Ancho de Botón de Órdenes tiene que estar en el rango de Min:1 Max:7");
             }
-            else if (BtnTamanoFuenteOrden < 16)
+            else if (BtnTamanoFuenteOrden < App.TAMANO_LETRA_BOTON_ORDEN)
             {
-                AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Alert, string.Format("El Tamaño de Letra para el Botón de Órdenes debe ser mínimo {0}", 16.ToString()));
+                AlertHelper.DisplayAlert((int)AlertHelper.AlertType.Alert, string.Format("El Tamaño de Letra para el Botón de Órdenes debe ser mínimo {0}", App.TAMANO_LETRA_BOTON_ORDEN.ToString()));
             }
             else
             {

@@ -1170,22 +1170,15 @@ namespace ComanderoMovil.ViewModels
 
                 // 20 units are added to the configured tile height. For example, a setting of 100
                 // gives rows 120 high.
-                int btnAlt = int.Parse(confBtnAlto.Value) + 20;
+                int heightRowGrid = int.Parse(confBtnAlto.Value) + 20;
                 // The "width" setting is used as the number of tiles per row, not as a pixel
                 // width. A value of 0 would raise a divide-by-zero exception below.
-                int btnAnc = int.Parse(confBtnAncho.Value);
-                int btnTamFont = int.Parse(confBtnTamFont.Value);
-
-
-                int heigthRowGrid = btnAlt;
-                int widthMinColGrid = btnAnc;
-                int sizeFontLabel = btnTamFont;
+                int widthColGrid = int.Parse(confBtnAncho.Value);
+                int sizeFontLabel = int.Parse(confBtnTamFont.Value);
                 // Each tile is split into 5 equal text rows when the customer name is shown on
                 // table orders, and 4 otherwise. With height 120 that is 24 or 30 units each.
                 // Integer division drops any remainder.
-                int colorPuntoRojoWidth = heigthRowGrid / (App.PermiteCapturarNombreDeClienteEnOrdenMesa ? 5 : 4);
-
-                int widthColGrid = widthMinColGrid;
+                int colorPuntoRojoWidth = heightRowGrid / (App.PermiteCapturarNombreDeClienteEnOrdenMesa ? 5 : 4);
 
                 // Number of grid rows is the ceiling of count / tiles per row. For example, 7
                 // orders with 3 per row gives 2, then the remainder bumps it to 3.
@@ -1200,7 +1193,7 @@ namespace ComanderoMovil.ViewModels
                     {
                         OrderGrid.RowDefinitions.Add(new RowDefinition
                         {
-                            Height = new GridLength(heigthRowGrid)
+                            Height = new GridLength(heightRowGrid)
                         });
                     }
                 }

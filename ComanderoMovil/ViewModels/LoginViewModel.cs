@@ -433,12 +433,12 @@ namespace ComanderoMovil.ViewModels
                     }
                     else
                     {
-                        conf.Value = "10";
+                        conf.Value = App.TAMANO_LETRA_BOTON_MENU.ToString();
                     }
                 }
                 else
                 {
-                    conf.Value = "10";
+                    conf.Value = App.TAMANO_LETRA_BOTON_MENU.ToString();
                 }
                 await App.DataManager.SaveConfigAsync(conf);
 
@@ -454,12 +454,12 @@ namespace ComanderoMovil.ViewModels
                     }
                     else
                     {
-                        conf.Value = "16";
+                        conf.Value = App.TAMANO_LETRA_BOTON_ORDEN.ToString();
                     }
                 }
                 else
                 {
-                    conf.Value = "16";
+                    conf.Value = App.TAMANO_LETRA_BOTON_ORDEN.ToString();
                 }
                 await App.DataManager.SaveConfigAsync(conf);
 

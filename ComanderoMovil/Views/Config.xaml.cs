@@ -74,8 +74,6 @@ namespace ComanderoMovil.Views
         }
         private void Step_StatusChanged(object sender, StatusChangedEventArgs e)
         {
-            // index is computed but not read below.
-            var index = stepProgress.Children.IndexOf(e.Item);
             // Once the last step reports Completed, the first step is set back to NotStarted with
             // a short animation so the bar can start the next round.
             if (e.Item == stepProgress.Children[stepProgress.Children.Count - 1] && e.Item.Status == StepStatus.Completed)

@@ -19,12 +19,12 @@ namespace ComanderoMovil.Views
 
             NavigationPage.SetHasNavigationBar(this, false);
 
-            Models.TextResource jsonText = App.Texts;
+            Models.TextResource texts = App.Texts;
 
             // Find returns null when no entry has this name, so a missing key throws here and the
             // page fails to build.
-            EntPass.Placeholder = jsonText.Texts.Find(x => x.Name == "EntPass").Text;
-            BtnAccess.Text = jsonText.Texts.Find(x => x.Name == "BtnAccess").Text;
+            EntPass.Placeholder = texts.Texts.Find(x => x.Name == "EntPass").Text;
+            BtnAccess.Text = texts.Texts.Find(x => x.Name == "BtnAccess").Text;
 
             // These values override the ones set in XAML, including Duration 20.
             sfbusyindicator.ViewBoxWidth = 150;
