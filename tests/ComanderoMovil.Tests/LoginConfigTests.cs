@@ -224,6 +224,8 @@ namespace ComanderoMovil.Tests
                 // Saved from the configuration view while the sync still runs.
                 s.Page<Config>();
                 Assert.True(AppSession.P.WaitFor(() => s.Get(() => s.Find<SfStepProgressBar>("stepProgress").Children.Cast<StepView>().First().Status == StepStatus.Completed), System.TimeSpan.FromSeconds(30)));
+                // readConfig shares the database with the sync, so its values may come late.
+                Assert.True(AppSession.P.WaitFor(() => s.Get(() => ((ConfigViewModel)s.Page<Config>().BindingContext).BtnAlto > 0), System.TimeSpan.FromSeconds(30)));
                 AppSession.P.Tap("BtnConfigMode");
                 AppSession.P.Tap("BtnSave");
                 s.AssertAlert("Se guardaron los datos correctamente.");
