@@ -515,6 +515,15 @@ namespace ComanderoMovil.PopUp
         {
             var t = await CreateOrder();
 
+            // After a failed send the guards are cleared so the order can be sent again (on null,
+            // CreateOrder has shown why); they stay set while the generic error is retried, so a
+            // tap can't send the order again meanwhile.
+            if (t == null || (!t.IsSuccess && (t.Message != "Ocurrió un error en la aplicación." || vez >= 2)))
+            {
+                inOrder = false;
+                BtnOrdenar.IsEnabled = true;
+                IsBusy = false;
+            }
             if (t != null)
             {
                 if (t.IsSuccess)
@@ -534,14 +543,6 @@ namespace ComanderoMovil.PopUp
                 }
                 else
                 {
-                    // The guards stay set while the generic error is retried, so a tap can't
-                    // send the order again meanwhile.
-                    if (t.Message != "Ocurrió un error en la aplicación." || vez >= 2)
-                    {
-                        inOrder = false;
-                        BtnOrdenar.IsEnabled = true;
-                        IsBusy = false;
-                    }
                     // This exact text is the only reply treated as worth retrying; any other
                     // message is shown once.
                     if (t.Message == "Ocurrió un error en la aplicación.")
@@ -565,13 +566,6 @@ namespace ComanderoMovil.PopUp
                         }
                     }
                 }
-            }
-            else
-            {
-                // CreateOrder has shown why; the guards are cleared so the order can be sent again.
-                inOrder = false;
-                BtnOrdenar.IsEnabled = true;
-                IsBusy = false;
             }
         }
 

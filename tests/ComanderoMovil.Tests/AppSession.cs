@@ -142,7 +142,7 @@ namespace ComanderoMovil.Tests
 
         public void AssertAlert(string text, int seconds = 20)
         {
-            Assert.True(P.WaitFor(() => P.Alerts.Any(a => a.Message != null && a.Message.Contains(text)), TimeSpan.FromSeconds(seconds)),
+            Assert.True(P.WaitFor(() => Alerted(text), TimeSpan.FromSeconds(seconds)),
                 "no alert '" + text + "'; seen: " + string.Join(" | ", P.Output));
         }
 
